@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Security.Permissions;
 
-using Vortex.Drawing.Direct3D;
 using Vortex.Interop;
 using Vortex.Interop.Direct3D;
 using Vortex.Interop.Platform;

@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using Vortex.Interop;
 using Vortex.Interop.Direct3D;
 using Vortex.Debugging;
-using Vortex.Data;
 using SDd = System.Drawing;
 using D3d = Vortex.Interop.Direct3D;
 using PixelFormat = Vortex.Interop.Direct3D.PixelFormat;

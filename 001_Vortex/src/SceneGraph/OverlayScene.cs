@@ -1,5 +1,4 @@
 using Vortex.Drawing;
-using Vortex.Drawing.StylishPenDescriptors;
 using Vortex.SceneGraph.Effects;
 
 namespace Vortex.SceneGraph

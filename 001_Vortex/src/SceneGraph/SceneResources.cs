@@ -1,13 +1,10 @@
 using System;
 using Vortex.Drawing;
-using Vortex.SceneGraph.Asserts;
 using Vortex.SceneGraph.Effects;
-using Vortex.Drawing.StylishPenDescriptors;
 using Vortex.Resources;
 using Vortex.IO;
 using Vortex.Debugging;
 using Vortex.SceneGraph.CSS;
-using Vortex.SceneGraph.CSS.Selectors;
 
 namespace Vortex.SceneGraph
 {
