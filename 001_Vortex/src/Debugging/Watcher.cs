@@ -1,4 +1,5 @@
 using System;
+using Vortex.Interop;
 
 namespace Vortex.Debugging
 {
@@ -8,6 +9,30 @@ namespace Vortex.Debugging
 	/// </summary>
 	public static class Watcher
 	{
+		/// <summary>
+		/// Logs an error when the result is a failure.
+		/// </summary>
+		/// <returns>Whether the result is a success.</returns>
+		public static bool Assert(HResult result, string format, params object[] args)
+		{
+			if (result.IsFailed)
+			{
+				Log.Error("{0} failed with {1}", args.Length > 0 ? string.Format(format, args) : format, result);
+			}
+			return result.IsSuccess;
+		}
+
+		/// <summary>
+		/// Stops the program when the result is a failure, with an exception that says what failed.
+		/// </summary>
+		public static void AssertCritical(HResult result, string format, params object[] args)
+		{
+			if (result.IsFailed)
+			{
+				Crush("{0} failed with {1}", args.Length > 0 ? string.Format(format, args) : format, result);
+			}
+		}
+
 		/// <summary>
 		/// Stops the program: logs the message as a panic and throws it.
 		/// </summary>

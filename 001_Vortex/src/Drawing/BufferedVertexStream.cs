@@ -173,7 +173,7 @@ namespace Vortex.Drawing
             int vBufferSize = this._maxVertexCount*Marshal.SizeOf(typeof(Vertex2D)), iBufferSize = this._maxIndexCount*sizeof(ushort);
 
             // Create vertex and index buffers
-            var hr = this._d3dDevice.CreateVertexBuffer((uint)vBufferSize, D3DUsage.DynamicWriteonly, 0, D3DPool.D3DPOOL_DEFAULT, ref this._vertexBuffer);
+            var hr = this._d3dDevice.CreateVertexBuffer((uint)vBufferSize, D3DUsage.DynamicWriteonly, 0, D3DPool.D3DPOOL_DEFAULT, out this._vertexBuffer);
             // Default-pool resources are lost on device reset. That is why BeforeDeviceReset
             // destroys them and AfterDeviceReset recreates them.
             Watcher.AssertCritical(hr, "Create vertex buffer of size {0} bytes", vBufferSize);

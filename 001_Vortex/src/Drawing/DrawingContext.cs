@@ -96,7 +96,7 @@ namespace Vortex.Drawing
 		{
 			// The depth surface is created apart from the swap chain because auto depth stencil is
 			// off in PreparePresentParameters.
-			HResult hResult = base.Device.ApiRef.CreateDepthStencilSurface((uint)this.Size.Width, (uint)this.Size.Height, D3DFormat.D16, D3DMultisampleType.None, 0, true, ref _depthStencil);
+			HResult hResult = base.Device.ApiRef.CreateDepthStencilSurface((uint)this.Size.Width, (uint)this.Size.Height, D3DFormat.D16, D3DMultisampleType.None, 0, true, out _depthStencil);
 			Watcher.AssertCritical(hResult, "Create depth stencil surface for {0}", this);
 		}
 

@@ -1,0 +1,101 @@
+// The module start-up support that Module1.cs refers to: the load-progress states, the load
+// exceptions, the unload-handler registry and the language-support state. Only what lets Module1
+// compile and its managed paths run; the native start-up sequence itself is not part of this bridge.
+
+namespace b
+{
+    internal static class Progress
+    {
+        internal enum State
+        {
+            NotStarted,
+            Started,
+            Completed
+        }
+    }
+
+    internal class ModuleLoadException : global::System.Exception
+    {
+        public ModuleLoadException(string message)
+            : base(message)
+        {
+        }
+
+        public ModuleLoadException(string message, global::System.Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+
+    internal class ModuleLoadExceptionHandlerException : ModuleLoadException
+    {
+        public ModuleLoadExceptionHandlerException(string message, global::System.Exception innerException, global::System.Exception nestedException)
+            : base(message, innerException)
+        {
+            NestedException = nestedException;
+        }
+
+        /// <summary>
+        /// The exception that occurred while handling the first one.
+        /// </summary>
+        public global::System.Exception NestedException { get; private set; }
+    }
+
+    internal class ModuleUninitializer
+    {
+        internal static readonly ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
+
+        /// <summary>
+        /// Runs the handler when the application domain unloads.
+        /// </summary>
+        internal void AddHandler(global::System.EventHandler handler)
+        {
+            global::System.AppDomain.CurrentDomain.DomainUnload += handler;
+        }
+    }
+
+    /// <summary>
+    /// Language-support state; its first 4 bytes hold the GCHandle of the load-context message.
+    /// </summary>
+    internal struct LanguageSupport
+    {
+        public int handle;
+    }
+
+    internal class ThisModule
+    {
+    }
+}
+
+internal enum __enative_startup_state
+{
+    __uninitialized,
+    __initializing,
+    __initialized
+}
+
+internal partial class Module1 {
+    internal static bool br;
+    internal static bool bs;
+    internal static bool bt;
+    internal static bool cd;
+    internal static int bu;
+    internal static uint ch;
+    internal static unsafe delegate*<void>* ci;
+    internal static unsafe delegate*<void>* cj;
+    internal static uint __native_dllmain_reason = uint.MaxValue;
+    internal static uint __native_vcclrit_reason = uint.MaxValue;
+    internal static __enative_startup_state __native_startup_state;
+    private static object lockObject;
+
+    internal static bool dz() => false;
+    internal static bool ea() => false;
+    internal static void ed() { }
+    internal static void eu() { }
+    internal static void fi() { lockObject = null; }
+    internal static void _app_exit_callback() { }
+    internal static void _exit_callback() { }
+    internal static unsafe void er(global::b.LanguageSupport* support) { }
+    internal static void fg(object value) { lockObject = value; }
+    internal static object fh() => lockObject;
+}
