@@ -317,7 +317,7 @@ namespace Vortex.Drawing
 		#region IDisposable Members
 		public void Dispose()
 		{
-			
+			Canvas2D.FreeLineStrokes();
 		}
 		#endregion
 	}

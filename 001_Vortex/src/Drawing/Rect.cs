@@ -86,6 +86,11 @@ namespace Vortex.Drawing
 		public Vector2 LeftTop
 		{
 			get { return new Vector2(Left, Top); }
+			set
+			{
+				Left = value.X;
+				Top = value.Y;
+			}
 		}
 
 		public Vector2 RightTop
@@ -101,6 +106,11 @@ namespace Vortex.Drawing
 		public Vector2 RightBottom
 		{
 			get { return new Vector2(Right, Bottom); }
+			set
+			{
+				Right = value.X;
+				Bottom = value.Y;
+			}
 		}
 
 		#endregion
@@ -119,6 +129,24 @@ namespace Vortex.Drawing
 		public Rect Deflate(Rect padding)
 		{
 			return new Rect(Left + padding.Left, Top + padding.Top, Right - padding.Right, Bottom - padding.Bottom);
+		}
+
+		/// <summary>
+		/// Returns this rectangle shrunk by <paramref name="size"/>'s X on the left and right, and by its Y
+		/// on the top and bottom.
+		/// </summary>
+		public Rect Deflate(Vector2 size)
+		{
+			return Deflate(size.X, size.Y);
+		}
+
+		/// <summary>
+		/// Returns this rectangle shrunk by <paramref name="width"/> on the left and right, and by
+		/// <paramref name="height"/> on the top and bottom.
+		/// </summary>
+		public Rect Deflate(float width, float height)
+		{
+			return new Rect(Left + width, Top + height, Right - width, Bottom - height);
 		}
 
 		/// <summary>

@@ -127,6 +127,20 @@ namespace Vortex.Drawing
         }
 
         /// <summary>
+        /// Sends every cached constant to the device; the renderer calls this when it starts using
+        /// the shader.
+        /// </summary>
+        internal unsafe void UploadConstants()
+        {
+            fixed ( byte* floats = _floatConstCache.Data, ints = _intConstCache.Data, bools = _boolConstCache.Data )
+            {
+                if ( !_floatConstCache.IsEmpty ) _device.ApiRef.SetShaderConstantF( _shaderType, 0, (float*)floats, _floatConstCache.RegisterCount );
+                if ( !_intConstCache.IsEmpty ) _device.ApiRef.SetShaderConstantI( _shaderType, 0, (int*)ints, _intConstCache.RegisterCount );
+                if ( !_boolConstCache.IsEmpty ) _device.ApiRef.SetShaderConstantB( _shaderType, 0, (int*)bools, _boolConstCache.RegisterCount );
+            }
+        }
+
+        /// <summary>
         /// Sets all shader parameters to their default values.
         /// </summary>
         public void SetDefaults()

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Vortex.Debugging;
 using Vortex.Interop;
-using Vortex.Interop.Win32;
 
 namespace Vortex.Drawing
 {

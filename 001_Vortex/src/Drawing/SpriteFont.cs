@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Vortex.Interop.Direct3D;
 
 namespace Vortex.Drawing
 {

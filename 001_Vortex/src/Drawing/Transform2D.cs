@@ -95,6 +95,16 @@ namespace Vortex.Drawing
 				second.M21 * first.TX + second.M22 * first.TY + second.TY);
 		}
 
+		/// <summary>
+		/// Transforms a point.
+		/// </summary>
+		public static void Multiply(ref Transform2D transform, ref Vector2 point, out Vector2 result)
+		{
+			float x = point.X, y = point.Y;
+			result.X = transform.M11 * x + transform.M12 * y + transform.TX;
+			result.Y = transform.M21 * x + transform.M22 * y + transform.TY;
+		}
+
 		public static Transform2D operator *(Transform2D first, Transform2D second)
 		{
 			Transform2D result;

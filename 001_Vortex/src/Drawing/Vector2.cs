@@ -55,17 +55,17 @@ namespace Vortex.Drawing
 		/// <summary>
 		/// Gets the length of this vector.
 		/// </summary>
-		public float Length
+		public float Magnitude
 		{
-			get { return (float)Math.Sqrt(X * X + Y * Y); }
+			get { return Length(); }
 		}
 
 		/// <summary>
-		/// Gets the squared length of this vector.
+		/// Returns the length of this vector.
 		/// </summary>
-		public float Magnitude
+		public float Length()
 		{
-			get { return X * X + Y * Y; }
+			return (float)Math.Sqrt(X * X + Y * Y);
 		}
 
 		/// <summary>
@@ -97,9 +97,9 @@ namespace Vortex.Drawing
 		/// <summary>
 		/// Returns the component-wise maximum of two vectors.
 		/// </summary>
-		public static Vector2 Max(Vector2 a, Vector2 b)
+		public static void Max(ref Vector2 a, ref Vector2 b, out Vector2 result)
 		{
-			return new Vector2(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y));
+			result = new Vector2(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y));
 		}
 
 		public static void Subtract(ref Vector2 a, ref Vector2 b, out Vector2 result)
@@ -160,9 +160,14 @@ namespace Vortex.Drawing
 			return !(a == b);
 		}
 
-		public static explicit operator Vector2(Size size)
+		public static implicit operator Vector2(Size size)
 		{
 			return new Vector2(size);
+		}
+
+		public static implicit operator Vector2(Point point)
+		{
+			return new Vector2(point);
 		}
 
 		#endregion

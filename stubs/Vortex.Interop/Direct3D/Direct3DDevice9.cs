@@ -51,6 +51,7 @@ namespace Vortex.Interop.Direct3D
 
         private readonly IntPtr _window;
         private Direct3DSwapChain9 _swapChain;
+        private Direct3DSurface9 _autoDepthStencil;
         private Direct3DSurface9 _depthStencil;
         private Direct3DSurface9 _renderTarget;
 
@@ -66,9 +67,10 @@ namespace Vortex.Interop.Direct3D
             _swapChain = new Direct3DSwapChain9(parameters.BackBufferWidth, parameters.BackBufferHeight, window);
             _renderTarget = _swapChain.BackBuffer;
             Rectangle size = _swapChain.BackBuffer.Region;
-            _depthStencil = parameters.EnableAutoDepthStencil
+            _autoDepthStencil = parameters.EnableAutoDepthStencil
                 ? new Direct3DSurface9((uint)size.Width, (uint)size.Height, (PixelFormat)parameters.AutoDepthStencilFormat)
                 : null;
+            _depthStencil = _autoDepthStencil;
         }
 
         public HResult TestCooperativeLevel()
@@ -82,7 +84,7 @@ namespace Vortex.Interop.Direct3D
         public HResult Reset(ref PresentParameters parameters)
         {
             _swapChain.Dispose();
-            if (null != _depthStencil) _depthStencil.Dispose();
+            if (null != _autoDepthStencil) _autoDepthStencil.Dispose();
             CreatePrimarySurfaces(ref parameters);
             return HResult.Ok;
         }
@@ -133,7 +135,7 @@ namespace Vortex.Interop.Direct3D
 
         public HResult GetDepthStencilSurface(out Direct3DSurface9 surface)
         {
-            surface = null == _depthStencil ? null : _depthStencil.View();
+            surface = null == _autoDepthStencil ? null : _autoDepthStencil.View();
             return null == surface ? HResult.Fail : HResult.Ok;
         }
 
@@ -212,6 +214,62 @@ namespace Vortex.Interop.Direct3D
 
         public HResult DrawIndexedPrimitive(PrimitiveType primitiveType, int baseVertexIndex, uint minVertexIndex, uint numVertices,
             uint startIndex, uint primitiveCount)
+        {
+            return HResult.Ok;
+        }
+
+        /// <summary>
+        /// Makes a surface the target that drawing and <see cref="Clear"/> go to.
+        /// </summary>
+        public HResult SetRenderTarget(uint index, Direct3DSurface9 surface)
+        {
+            if (index != 0 || null == surface) return HResult.InvalidCall;
+            _renderTarget = surface;
+            return HResult.Ok;
+        }
+
+        public HResult SetDepthStencilSurface(Direct3DSurface9 surface)
+        {
+            _depthStencil = surface;
+            return HResult.Ok;
+        }
+
+        public HResult SetRenderState(D3DRenderState state, uint value)
+        {
+            return HResult.Ok;
+        }
+
+        public HResult SetSamplerState(uint sampler, D3DSamplerState state, uint value)
+        {
+            return HResult.Ok;
+        }
+
+        public HResult SetTexture(uint stage, Direct3DTexture9 texture)
+        {
+            return HResult.Ok;
+        }
+
+        public HResult SetScissorRect(Rectangle rect)
+        {
+            return HResult.Ok;
+        }
+
+        public HResult SetVertexShader(Direct3DVertexShader9 shader)
+        {
+            return HResult.Ok;
+        }
+
+        public HResult SetPixelShader(Direct3DPixelShader9 shader)
+        {
+            return HResult.Ok;
+        }
+
+        public unsafe HResult SetTransform(D3DTransformState state, float* matrix)
+        {
+            return HResult.Ok;
+        }
+
+        public HResult DrawPrimitive(PrimitiveType primitiveType, uint startVertex, uint primitiveCount)
         {
             return HResult.Ok;
         }

@@ -147,6 +147,59 @@ namespace Vortex.Interop.Direct3D
         Vs_2_0 = 0x00020000
     }
 
+    public enum D3DBlend
+    {
+        Zero = 1,
+        One = 2,
+        SrcColor = 3,
+        InvSrcColor = 4,
+        SrcAlpha = 5,
+        InvSrcAlpha = 6,
+        DestAlpha = 7,
+        InvDestAlpha = 8,
+        DestColor = 9,
+        InvDestColor = 10
+    }
+
+    public enum D3DCmpFunc
+    {
+        Never = 1,
+        Less = 2,
+        Equal = 3,
+        LessEqual = 4,
+        Greater = 5,
+        NotEqual = 6,
+        GreaterEqual = 7,
+        Always = 8
+    }
+
+    public enum D3DRenderState
+    {
+        ZEnable = 7,
+        ZWriteEnable = 14,
+        AlphaTestEnable = 15,
+        SrcBlend = 19,
+        DestBlend = 20,
+        ZFunc = 23,
+        AlphaRef = 24,
+        AlphaFunc = 25,
+        AlphaBlendEnable = 27,
+        TextureFactor = 60,
+        BlendOp = 171,
+        ScissorTestEnable = 174
+    }
+
+    public enum D3DSamplerState
+    {
+        MagFilter = 5,
+        MinFilter = 6
+    }
+
+    public enum D3DTransformState
+    {
+        World = 256
+    }
+
     public enum ShaderType
     {
         Vertex,
