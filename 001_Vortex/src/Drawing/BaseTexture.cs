@@ -101,7 +101,7 @@ namespace Vortex.Drawing
 		protected void ValidateSize(int width, int height)
 		{
 			if (width < 1) throw new ArgumentException("Texture width should be greater or equal 1", "width");
-			if (width < 1) throw new ArgumentException("Texture height should be greater or equal 1", "height");
+			if (height < 1) throw new ArgumentException("Texture height should be greater or equal 1", "height");
 		}
 
 		/// <summary>

@@ -31,6 +31,7 @@ namespace Vortex.Drawing
             protected override void CloseScope()
             {
                 ReferredCanvas.VertexShader = _state;
+                base.CloseScope();
             }
         }
 
@@ -50,6 +51,7 @@ namespace Vortex.Drawing
             protected override void CloseScope()
             {
                 ReferredCanvas.PixelShader = _state;
+                base.CloseScope();
             }
         }
 
