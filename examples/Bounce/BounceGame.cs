@@ -1,0 +1,102 @@
+using System;
+using Vortex;
+using Vortex.Debugging;
+using Vortex.Drawing;
+using Vortex.Input;
+
+namespace Bounce
+{
+	/// <summary>
+	/// A short game on the engine: a ball that the arrow keys push and that bounces off the
+	/// window's edges, a few shapes, text in the built-in font, and a cursor of its own. Escape
+	/// quits; a click puts the ball where it was made.
+	/// </summary>
+	public class BounceGame : Game
+	{
+		private const float PUSH = 400f;
+
+		private Texture _ballTexture;
+		private Sprite _ball;
+		private Vector2 _position = new Vector2(400, 300);
+		private Vector2 _velocity = new Vector2(120, 80);
+		private int _frames;
+		private int _totalFrames;
+		private float _frameTime;
+
+		public BounceGame()
+		{
+			Window.Title = "Bounce";
+			Closing += (ref bool cancel) => Log.Info("Window closing after {0} frames", _totalFrames);
+		}
+
+		protected override void Load()
+		{
+			_ballTexture = new Texture("\\ball.png");
+			_ball = _ballTexture.ToSprite();
+			Cursor = new GameCursor(_ball.Resize(12, 12));
+
+			Keyboard.KeyDown += key =>
+			{
+				Log.Info("Key {0}", key);
+				if (key == VirtualKey.Escape) Exit();
+			};
+			Mouse.Click += info =>
+			{
+				Log.Info("{0} click at {1}, {2}", info.Button, info.Location.X, info.Location.Y);
+				_position = new Vector2(info.Location);
+			};
+			Log.Success("Bounce loaded: ball {0}x{1}", _ballTexture.Size.Width, _ballTexture.Size.Height);
+		}
+
+		protected override void Update(float timeDelta)
+		{
+			if (Keyboard.IsDown(Key.Left)) _velocity.X -= PUSH * timeDelta;
+			if (Keyboard.IsDown(Key.Right)) _velocity.X += PUSH * timeDelta;
+			if (Keyboard.IsDown(Key.Up)) _velocity.Y -= PUSH * timeDelta;
+			if (Keyboard.IsDown(Key.Down)) _velocity.Y += PUSH * timeDelta;
+
+			_position += _velocity * timeDelta;
+			Vector2 half = _ball.Size.Half, size = (Vector2)Window.Size;
+			if (_position.X < half.X || _position.X > size.X - half.X) _velocity.X = -_velocity.X;
+			if (_position.Y < half.Y || _position.Y > size.Y - half.Y) _velocity.Y = -_velocity.Y;
+			_position = new Vector2(Math.Min(Math.Max(_position.X, half.X), size.X - half.X), Math.Min(Math.Max(_position.Y, half.Y), size.Y - half.Y));
+
+			_frames++;
+			_totalFrames++;
+			_frameTime += timeDelta;
+			if (_frameTime >= 1f)
+			{
+				Log.Trace("Frame {0}: {1:F0} fps, ball at {2:F0}, {3:F0}", _frames, _frames / Math.Max(_frameTime, 1f), _position.X, _position.Y);
+				_frameTime = 0;
+				_frames = 0;
+			}
+		}
+
+		protected override void Render(Canvas2D canvas)
+		{
+			canvas.Clear(new ColorU(20, 30, 60));
+			canvas.DrawFilledRect(20, 20, 120, 40, new ColorU(60, 120, 200));
+			canvas.DrawEllipse(160, 20, 80, 40, ColorU.White);
+			canvas.DrawLine(0, 80, canvas.Width, 80, new LineStyle(LineStroke.Dashed, 2), ColorU.White);
+			canvas.DrawSprite(_position, _ball, ColorU.White);
+			canvas.DrawText(SpriteFont.Default, new Vector2(20, 100), "Arrows push the ball, a click moves it, Escape quits", ColorU.White);
+		}
+	}
+
+	public static class Program
+	{
+		[STAThread]
+		public static void Main()
+		{
+			Log.OpenFile("bounce.log.html", false);
+			try
+			{
+				new BounceGame().Run();
+			}
+			finally
+			{
+				Log.CloseFile();
+			}
+		}
+	}
+}
