@@ -3,20 +3,23 @@ using Vortex;
 using Vortex.Debugging;
 using Vortex.Drawing;
 using Vortex.Input;
+using Vortex.Resources;
 
 namespace Bounce
 {
 	/// <summary>
 	/// A short game on the engine: a ball that the arrow keys push and that bounces off the
-	/// window's edges, a few shapes, text in the built-in font, and a cursor of its own. Escape
+	/// window's edges, a few shapes, text in a built-in font, and a cursor of its own, all loaded
+	/// through its resource file. Escape
 	/// quits; a click puts the ball where it was made.
 	/// </summary>
 	public class BounceGame : Game
 	{
 		private const float PUSH = 400f;
 
-		private Texture _ballTexture;
+		private ResourceCollection _resources;
 		private Sprite _ball;
+		private SpriteFont _font;
 		private Vector2 _position = new Vector2(400, 300);
 		private Vector2 _velocity = new Vector2(120, 80);
 		private int _frames;
@@ -31,9 +34,10 @@ namespace Bounce
 
 		protected override void Load()
 		{
-			_ballTexture = new Texture("\\ball.png");
-			_ball = _ballTexture.ToSprite();
-			Cursor = new GameCursor(_ball.Resize(12, 12));
+			ResourceCollection.TryLoad("{common}\\resources.xml", out _resources);
+			_ball = _resources.Get<Sprite>("ball");
+			_font = _resources.Get<SpriteFont>("text");
+			Cursor = _resources.Get<GameCursor>("pointer");
 
 			Keyboard.KeyDown += key =>
 			{
@@ -45,7 +49,7 @@ namespace Bounce
 				Log.Info("{0} click at {1}, {2}", info.Button, info.Location.X, info.Location.Y);
 				_position = new Vector2(info.Location);
 			};
-			Log.Success("Bounce loaded: ball {0}x{1}", _ballTexture.Size.Width, _ballTexture.Size.Height);
+			Log.Success("Bounce loaded: ball {0}x{1}, font line height {2}", _ball.Size.X, _ball.Size.Y, _font.LineHeight);
 		}
 
 		protected override void Update(float timeDelta)
@@ -79,7 +83,7 @@ namespace Bounce
 			canvas.DrawEllipse(160, 20, 80, 40, ColorU.White);
 			canvas.DrawLine(0, 80, canvas.Width, 80, new LineStyle(LineStroke.Dashed, 2), ColorU.White);
 			canvas.DrawSprite(_position, _ball, ColorU.White);
-			canvas.DrawText(SpriteFont.Default, new Vector2(20, 100), "Arrows push the ball, a click moves it, Escape quits", ColorU.White);
+			canvas.DrawText(_font, new Vector2(20, 100), "Arrows push the ball, a click moves it, Escape quits", ColorU.White);
 		}
 	}
 

@@ -8,6 +8,7 @@ using Vortex.Drawing;
 using Vortex.Debugging;
 using Vortex.Drawing.Utils;
 using Vortex.IO;
+using Vortex.Interop.Direct3D;
 
 namespace Vortex.Resources
 {
