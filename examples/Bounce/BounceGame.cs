@@ -4,6 +4,7 @@ using Vortex.Debugging;
 using Vortex.Drawing;
 using Vortex.Input;
 using Vortex.Resources;
+using Vortex.SceneGraph;
 
 namespace Bounce
 {
@@ -11,13 +12,17 @@ namespace Bounce
 	/// A short game on the engine: a ball that the arrow keys push and that bounces off the
 	/// window's edges, a few shapes, text in a built-in font, and a cursor of its own, all loaded
 	/// through its resource file. Escape
-	/// quits; a click puts the ball where it was made.
+	/// quits; a click right of the menu puts the ball where it was made. A menu of widgets (a
+	/// scene of the scene graph) shows the ball's speed and can pause it.
 	/// </summary>
 	public class BounceGame : Game
 	{
 		private const float PUSH = 400f;
 
 		private ResourceCollection _resources;
+		private ScreenManager _screens;
+		private MenuScene _menu;
+		private bool _paused;
 		private Sprite _ball;
 		private SpriteFont _font;
 		private Vector2 _position = new Vector2(400, 300);
@@ -47,13 +52,39 @@ namespace Bounce
 			Mouse.Click += info =>
 			{
 				Log.Info("{0} click at {1}, {2}", info.Button, info.Location.X, info.Location.Y);
-				_position = new Vector2(info.Location);
+				if (info.Location.X > 300) _position = new Vector2(info.Location);
 			};
+			_screens = new ScreenManager(Device.Context, Mouse, Keyboard);
+			_menu = new MenuScene(this);
+			_screens.SetScene(_menu);
 			Log.Success("Bounce loaded: ball {0}x{1}, font line height {2}", _ball.Size.X, _ball.Size.Y, _font.LineHeight);
+		}
+
+		/// <summary>
+		/// Gets the screen manager that shows the menu over the court.
+		/// </summary>
+		public ScreenManager Screens
+		{
+			get { return _screens; }
+		}
+
+		/// <summary>
+		/// Gets the ball's speed in pixels a second.
+		/// </summary>
+		public float Speed
+		{
+			get { return _velocity.Length(); }
 		}
 
 		protected override void Update(float timeDelta)
 		{
+			_screens.Update(timeDelta);
+			if (_menu.IsPaused != _paused)
+			{
+				_paused = _menu.IsPaused;
+				Log.Info(_paused ? "Ball paused" : "Ball moving again");
+			}
+			if (_paused) timeDelta = 0;
 			if (Keyboard.IsDown(Key.Left)) _velocity.X -= PUSH * timeDelta;
 			if (Keyboard.IsDown(Key.Right)) _velocity.X += PUSH * timeDelta;
 			if (Keyboard.IsDown(Key.Up)) _velocity.Y -= PUSH * timeDelta;
@@ -83,7 +114,8 @@ namespace Bounce
 			canvas.DrawEllipse(160, 20, 80, 40, ColorU.White);
 			canvas.DrawLine(0, 80, canvas.Width, 80, new LineStyle(LineStroke.Dashed, 2), ColorU.White);
 			canvas.DrawSprite(_position, _ball, ColorU.White);
-			canvas.DrawText(_font, new Vector2(20, 100), "Arrows push the ball, a click moves it, Escape quits", ColorU.White);
+			canvas.DrawText(_font, new Vector2(20, 100), "Arrows push the ball, a click right of the menu moves it, Escape quits", ColorU.White);
+			_screens.Draw(canvas);
 		}
 	}
 

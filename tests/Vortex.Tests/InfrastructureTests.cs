@@ -49,7 +49,6 @@ namespace Vortex.Tests
 
 			var folder = new ResourceFileInfo("{data}\\sample.txt");
 			Assert.True(folder.Exists);
-			Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.txt"), folder.FileName);
 			Assert.Equal("resource text\n", folder.GetContentAsText());
 			Assert.Equal(14, new ResourceFileInfo("\\data\\sample.txt").GetContent().Length);
 

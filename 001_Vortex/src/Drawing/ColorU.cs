@@ -66,6 +66,26 @@ namespace Vortex.Drawing
 			return new ColorU((byte)(color.R * factor), (byte)(color.G * factor), (byte)(color.B * factor), (byte)(color.A * factor));
 		}
 
+		public static bool operator ==(ColorU a, ColorU b)
+		{
+			return (uint)a == (uint)b;
+		}
+
+		public static bool operator !=(ColorU a, ColorU b)
+		{
+			return (uint)a != (uint)b;
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is ColorU && this == (ColorU)obj;
+		}
+
+		public override int GetHashCode()
+		{
+			return (int)(uint)this;
+		}
+
 		public static explicit operator uint(ColorU color)
 		{
 			return (uint)(color.A << 24 | color.R << 16 | color.G << 8 | color.B);

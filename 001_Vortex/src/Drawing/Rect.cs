@@ -173,6 +173,22 @@ namespace Vortex.Drawing
 			return new Rect(rect.Left + offset.X, rect.Top + offset.Y, rect.Right + offset.X, rect.Bottom + offset.Y);
 		}
 
+		/// <summary>
+		/// Moves a rectangle back by an offset.
+		/// </summary>
+		public static Rect operator -(Rect rect, Vector2 offset)
+		{
+			return rect + -offset;
+		}
+
+		/// <summary>
+		/// Tells whether a point lies inside the rectangle (its left and top edges included).
+		/// </summary>
+		public bool Contains(Vector2 point)
+		{
+			return point.X >= Left && point.X < Right && point.Y >= Top && point.Y < Bottom;
+		}
+
 		public override string ToString()
 		{
 			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{{{0}, {1}, {2}, {3}}}", Left, Top, Right, Bottom);

@@ -77,6 +77,14 @@ namespace Vortex.Drawing
 		}
 
 		/// <summary>
+		/// Gets this vector pointing the other way.
+		/// </summary>
+		public Vector2 Negative
+		{
+			get { return new Vector2(-X, -Y); }
+		}
+
+		/// <summary>
 		/// Gets this vector with both components rounded down.
 		/// </summary>
 		public Vector2 Floored

@@ -18,6 +18,7 @@ namespace Vortex.IO
 		private const char FOLDER_CLOSE = '}';
 
 		private readonly string _fileName;
+		private readonly string _path;
 		private readonly bool _isManifestResource;
 
 		/// <summary>
@@ -30,11 +31,12 @@ namespace Vortex.IO
 
 			Assembly assembly = typeof(ResourceFileInfo).Assembly;
 			_isManifestResource = null != assembly.GetManifestResourceInfo(fileName);
-			_fileName = _isManifestResource ? fileName : ResolvePath(fileName);
+			_fileName = fileName;
+			_path = _isManifestResource ? fileName : ResolvePath(fileName);
 		}
 
 		/// <summary>
-		/// Gets the manifest name or the resolved file path of this resource.
+		/// Gets the name of this resource as it was given.
 		/// </summary>
 		public string FileName
 		{
@@ -46,7 +48,7 @@ namespace Vortex.IO
 		/// </summary>
 		public bool Exists
 		{
-			get { return _isManifestResource || FileSystemResourceProvider.Exists(_fileName); }
+			get { return _isManifestResource || FileSystemResourceProvider.Exists(_path); }
 		}
 
 		/// <summary>
@@ -56,8 +58,8 @@ namespace Vortex.IO
 		public Stream OpenStream()
 		{
 			IResourceProvider provider = _isManifestResource
-				? (IResourceProvider)new ManifestResourceProvider(typeof(ResourceFileInfo).Assembly, _fileName)
-				: new FileSystemResourceProvider(_fileName);
+				? (IResourceProvider)new ManifestResourceProvider(typeof(ResourceFileInfo).Assembly, _path)
+				: new FileSystemResourceProvider(_path);
 			return provider.OpenStream();
 		}
 

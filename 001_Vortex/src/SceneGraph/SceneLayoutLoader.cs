@@ -329,6 +329,7 @@ namespace Vortex.SceneGraph
             // throws.
             Element newElement = (Element) Activator.CreateInstance(elementType);
             ProcessElementNodeProperties(newElement, node);
+            TryBindToSceneFieldOrProperty(newElement);
 
             XmlNodeList inn = node.ChildNodes;
             // ChildNodes also counts text nodes. An element holding only text goes through
@@ -441,7 +442,7 @@ namespace Vortex.SceneGraph
             string elementEventName = eventName.Substring(EVENT_ATTRIBUTE_PREFIX.Length);
             string scenceHandlerName = attribute.Value;
             
-            EventInfo elementEventInfo = elementType.GetEvent(elementEventName);
+            System.Reflection.EventInfo elementEventInfo = elementType.GetEvent(elementEventName);
             if (null == elementEventInfo)
             {
                 throw new SceneLayoutXmlException(
