@@ -19,11 +19,6 @@ namespace Vortex.Interop
             _code = code;
         }
 
-        public int Code
-        {
-            get { return _code; }
-        }
-
         public bool IsSuccess
         {
             get { return _code >= 0; }
