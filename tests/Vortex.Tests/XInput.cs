@@ -48,7 +48,7 @@ namespace Vortex.Tests
 		public static void Pump()
 		{
 			XFlush(Display);
-			for (int n = 0; n < 10; n++)
+			for (int n = 0; n < 15; n++)
 			{
 				Application.DoEvents();
 				Thread.Sleep(10);
