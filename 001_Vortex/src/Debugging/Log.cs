@@ -164,9 +164,17 @@ namespace Vortex.Debugging
 
 		#endregion
 
+		/// <summary>
+		/// Formats a message; without arguments the text is taken as it is, braces included.
+		/// </summary>
+		internal static string Format(string format, object[] args)
+		{
+			return args.Length > 0 ? string.Format(format, args) : format;
+		}
+
 		internal static void Write(Severity severity, string format, object[] args)
 		{
-			string message = args.Length > 0 ? string.Format(format, args) : format;
+			string message = Format(format, args);
 			lock (_syncRoot)
 			{
 				if ((_streams & LogStream.Console) != 0)

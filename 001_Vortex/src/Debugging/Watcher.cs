@@ -17,7 +17,7 @@ namespace Vortex.Debugging
 		{
 			if (result.IsFailed)
 			{
-				Log.Error("{0} failed with {1}", args.Length > 0 ? string.Format(format, args) : format, result);
+				Log.Error("{0} failed with {1}", Log.Format(format, args), result);
 			}
 			return result.IsSuccess;
 		}
@@ -29,7 +29,7 @@ namespace Vortex.Debugging
 		{
 			if (result.IsFailed)
 			{
-				Crush("{0} failed with {1}", args.Length > 0 ? string.Format(format, args) : format, result);
+				Crush("{0} failed with {1}", Log.Format(format, args), result);
 			}
 		}
 
@@ -38,7 +38,7 @@ namespace Vortex.Debugging
 		/// </summary>
 		public static void Crush(string format, params object[] args)
 		{
-			string message = args.Length > 0 ? string.Format(format, args) : format;
+			string message = Log.Format(format, args);
 			Log.Write(Severity.Panic, "{0}", new object[] { message });
 			throw new InvalidOperationException(message);
 		}

@@ -130,7 +130,7 @@ namespace Vortex.Interop.Direct3D
                 byte* row = (byte*)_bits + y * _pitch;
                 for (int x = rect.Left; x < rect.Right; x++)
                 {
-                    if (size == 2 && (int)_format == (int)D3DFormat.D16) *(ushort*)(row + x * 2) = (ushort)argb;
+                    if ((int)_format == (int)D3DFormat.D16) *(ushort*)(row + x * 2) = (ushort)argb;
                     else if ((int)_format == (int)D3DFormat.D24S8) *(uint*)(row + x * 4) = argb;
                     else PixelCodec.Write(row + x * size, _format, argb);
                 }
