@@ -95,9 +95,29 @@ namespace Vortex.Tests
 					// Two sprites of one texture share a batch; the frame's nine parts use another texture.
 					Assert.Equal(2, window[DeviceCounter.BatchesRendered]);
 					Assert.Equal((2 + 9) * 4, window[DeviceCounter.VerticesDrawn]);
+
+					// A filled rect sets every corner's UV1, whatever an earlier batch left in the stream.
+					window.Frame(canvas =>
+					{
+						canvas.DrawSprite(20, 20, grid[0], ColorU.White);
+						canvas.DrawFilledRect(0, 0, 5, 5, ColorU.White);
+					});
+					Assert.Equal(new Vector2(1, 0), StagedVertex(window.Canvas, 1).UV1);
 				}
 				Assert.Throws<FileNotFoundException>(() => new Texture("{data}\\missing.png"));
 			}
+		}
+
+		/// <summary>
+		/// A vertex of the last batch, as the canvas's renderer staged it.
+		/// </summary>
+		private static unsafe Vertex2D StagedVertex(Canvas2D canvas, int index)
+		{
+			const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			object renderer = typeof(Canvas2D).GetField("_renderer", Private).GetValue(canvas);
+			object stream = renderer.GetType().GetField("_stream", Private).GetValue(renderer);
+			var vertices = (IntPtr)stream.GetType().GetField("_vertexDataPtr", Private).GetValue(stream);
+			return ((Vertex2D*)vertices)[index];
 		}
 
 		[Fact]
@@ -206,6 +226,15 @@ namespace Vortex.Tests
 				Assert.Equal(2, window[DeviceCounter.BatchesRendered]);
 				Assert.Equal(4 + 6, window[DeviceCounter.VerticesDrawn]);
 				Assert.Equal(2 + 2, window[DeviceCounter.PrimitivesDrawn]);
+
+				// A line strip of three points is two lines.
+				using (var strip = new VertexBuffer(PrimitiveType.ListStrip))
+				{
+					strip.AddObjects(new[] { Vector2.Zero, Vector2.UnitX, Vector2.UnitY }, point => new[] { new Vertex2D(point) });
+					strip.Update();
+					window.Frame(canvas => canvas.DrawBuffer(strip));
+					Assert.Equal(2, window[DeviceCounter.PrimitivesDrawn]);
+				}
 			}
 		}
 
@@ -307,6 +336,7 @@ namespace Vortex.Tests
 
 				system.Update(0.6f);
 				Assert.Equal(0, system.Collection.Count);
+				Assert.Throws<ArgumentNullException>(() => system.Collection = null);
 			}
 		}
 

@@ -154,6 +154,10 @@ namespace Vortex.Tests
 				window.Type("Home", "Delete", "End", "d", "Left", "e", "Right", "f");
 				Assert.Equal("cedf", name.Text);
 				Assert.Equal(4, name.CursorPosition);
+				// A click right of the text puts the caret after its last letter.
+				window.Type("Home");
+				window.Click(150, 95);
+				Assert.Equal(4, name.CursorPosition);
 
 				window.Click(50, 45);
 				Assert.False(name.IsFocused);
@@ -213,6 +217,10 @@ namespace Vortex.Tests
 				Assert.Equal(new Vector2(0, 25), scene.OkButton.Bounds.LeftTop);
 				Assert.Equal(new Vector2(95, 25), ((Widget)scene.FindElementById("cancel")).Bounds.LeftTop);
 				Assert.Equal(new Vector2(0, 100), ((Widget)scene.FindElementById("progress")).Bounds.LeftTop);
+
+				// A row wraps when the spacing before the next widget would overflow it: 90 + 25 + 90 > 200.
+				panel.Spacing = new Vector2(25, 5);
+				Assert.Equal(new Vector2(0, 50), ((Widget)scene.FindElementById("cancel")).Bounds.LeftTop);
 
 				// Both horizontal bits centre each row, both vertical bits centre the rows: six rows of
 				// 135 pixels in all leave 32.5 above them.

@@ -247,7 +247,7 @@ namespace Vortex.Drawing
 
         /// <summary>
         /// Primitive count follows from the index count per topology. For example, 6 indices make 2
-        /// triangles in a list, and 5 indices make 3 triangles in a strip or fan. Unlisted types
+        /// triangles in a list, 5 indices make 3 triangles in a strip or fan and 3 lines in a line strip. Unlisted types
         /// yield 0.
         /// </summary>
         public static int CalculatePrimitiveCount(PrimitiveType primitiveType, int indexCount)
@@ -258,6 +258,8 @@ namespace Vortex.Drawing
                     return indexCount;
                 case PrimitiveType.LineList:
                     return indexCount / 2;
+                case PrimitiveType.ListStrip:
+                    return indexCount - 1;
                 case PrimitiveType.TriangleList:
                     return indexCount / 3;
                 case PrimitiveType.TriangleStrip:

@@ -776,7 +776,7 @@ namespace Vortex.Drawing
 
             (vertices + 1)->XY = region.RightTop;
             (vertices + 1)->Color = colorTint;
-            (vertices + 1)->UV2 = new Vector2(1, 0);
+            (vertices + 1)->UV1 = new Vector2(1, 0);
             (vertices + 1)->Z = _Z;
 
             (vertices + 2)->XY = region.RightBottom;

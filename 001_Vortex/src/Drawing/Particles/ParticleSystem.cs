@@ -62,7 +62,7 @@ namespace Vortex.Drawing.Particles
 			get { return m_Collection; }
 			set
 			{
-				if (null == m_Collection) throw new ArgumentNullException();
+				if (null == value) throw new ArgumentNullException();
 				m_Collection = value;
 			}
 		}

@@ -183,7 +183,7 @@ namespace Vortex.SceneGraph.Gui
                 // The first widget of a row is always accepted, even if it is wider than maxWidth.
                 // An oversized widget therefore gets its own row rather than stalling the loop.
                 if ((_maxWidgetsPerRow == 0 || panelRow.WidgetCount < _maxWidgetsPerRow) &&
-                    (panelRow.WidgetCount == 0 || (maxWidth >= panelRow.Width + outBounds.Width )))
+                    (panelRow.WidgetCount == 0 || (maxWidth >= panelRow.Width + spacing + outBounds.Width )))
                 {
                     panelRow.Add(widget);
                 }

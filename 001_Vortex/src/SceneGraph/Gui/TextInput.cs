@@ -281,7 +281,7 @@ namespace Vortex.SceneGraph.Gui
             SpriteFont font = Style.Get<SpriteFont>(Styles.TextFont);
             Vector2 drawingPoint = GetTextDrawingPoint(ref textRegion, font);
 
-            // For empty text the loop never runs, and -1 is clamped to 0 by MoveCursorTo.
+            // The last pass, at i == text.Length, offers the caret position after the last character.
             int nearestCaretPosition = -1;
             float nearestDistance = float.MaxValue;
 
@@ -289,7 +289,7 @@ namespace Vortex.SceneGraph.Gui
             // scrolled text as it is drawn.
             int firstCharIndex = IsFocused ? FindFirstCharIndex(font, textRegion.Width) : 0; // don't apply complicated logic is not focused.
 
-            for (int i = firstCharIndex; i < text.Length; i++)
+            for (int i = firstCharIndex; i <= text.Length; i++)
             {
                 // This measures the distance to the left edge of character i, which is the caret
                 // position before that character.
@@ -301,7 +301,7 @@ namespace Vortex.SceneGraph.Gui
                     nearestCaretPosition = i;
                 }
 
-                if (drawingPoint.X > textRegion.Right)
+                if (drawingPoint.X > textRegion.Right || i == text.Length)
                 {
                     break;
                 }
