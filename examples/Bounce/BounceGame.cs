@@ -84,6 +84,8 @@ namespace Bounce
 				_paused = _menu.IsPaused;
 				Log.Info(_paused ? "Ball paused" : "Ball moving again");
 			}
+			// The frame rate counts real time, paused or not.
+			_frameTime += timeDelta;
 			if (_paused) timeDelta = 0;
 			if (Keyboard.IsDown(Key.Left)) _velocity.X -= PUSH * timeDelta;
 			if (Keyboard.IsDown(Key.Right)) _velocity.X += PUSH * timeDelta;
@@ -98,7 +100,6 @@ namespace Bounce
 
 			_frames++;
 			_totalFrames++;
-			_frameTime += timeDelta;
 			if (_frameTime >= 1f)
 			{
 				Log.Trace("Frame {0}: {1:F0} fps, ball at {2:F0}, {3:F0}", _frames, _frames / Math.Max(_frameTime, 1f), _position.X, _position.Y);

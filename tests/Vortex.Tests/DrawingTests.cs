@@ -105,6 +105,7 @@ namespace Vortex.Tests
 					Assert.Equal(new Vector2(1, 0), StagedVertex(window.Canvas, 1).UV1);
 				}
 				Assert.Throws<FileNotFoundException>(() => new Texture("{data}\\missing.png"));
+				Assert.Throws<InvalidOperationException>(() => new Texture("{data}\\sample.txt"));
 			}
 		}
 
@@ -204,6 +205,25 @@ namespace Vortex.Tests
 				}
 				Assert.Throws<ArgumentException>(() => texture.Surface.GetData<int>(new Rectangle(3, 3, 2, 2), PixelFormat.A8R8G8B8));
 				Assert.Throws<ArgumentException>(() => texture.Surface.GetData<short>(PixelFormat.A8R8G8B8));
+			}
+		}
+
+		[Fact]
+		public void GraphicsDrawOnASurfaceBetweenLockAndUnlock()
+		{
+			using (var window = new TestWindow())
+			using (var texture = new Texture(4, 4, PixelFormat.A8R8G8B8))
+			{
+				Graphics graphics = texture.Surface.LockGraphics();
+				graphics.FillRectangle(Brushes.Red, 0, 0, 2, 2);
+				texture.Surface.UnlockGraphics(graphics);
+				graphics.Dispose();
+				Assert.Equal(Color.FromArgb(255, 0, 0), TestWindow.Pixel(texture.Surface, 1, 1));
+				Assert.Equal(Color.FromArgb(0, 0, 0, 0), TestWindow.Pixel(texture.Surface, 2, 2));
+
+				graphics = texture.Surface.LockGraphics();
+				Assert.NotNull(graphics);
+				texture.Surface.UnlockGraphics(graphics);
 			}
 		}
 

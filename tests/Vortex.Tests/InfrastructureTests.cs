@@ -26,6 +26,7 @@ namespace Vortex.Tests
 					}
 				}
 				Log.Success("Outer");
+				Log.Error(new InvalidOperationException("No {value}"), "Loading {0}", "a.png");
 			}
 			finally
 			{
@@ -37,6 +38,7 @@ namespace Vortex.Tests
 			Assert.Contains("padding-left: 32px;'><span class='msg-Warning'>Inner 1", html);
 			Assert.Matches("padding-left: 64px;'><span class='msg-Details' onclick='toggleDetails\\(this\\);'>\\[\\+\\] Show details<br/></span><span class='msg-Details' style='display: none;'>Deep", html);
 			Assert.Contains("padding-left: 0px;'><span class='msg-Success'>Outer", html);
+			Assert.Contains("<span class='msg-Error'>Loading a.png: No {value}", html);
 			Assert.EndsWith("</body></html>", html);
 		}
 

@@ -97,7 +97,7 @@ namespace Vortex.Debugging
 		/// </summary>
 		public static void Error(Exception exception, string format, params object[] args)
 		{
-			Write(Severity.Error, format + ": " + exception.Message, args);
+			Write(Severity.Error, "{0}: {1}", new object[] { Format(format, args), exception.Message });
 			using (Up())
 			{
 				Write(Severity.StackTrace, "{0}", new object[] { exception.StackTrace });

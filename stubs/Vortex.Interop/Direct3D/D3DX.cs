@@ -34,25 +34,28 @@ namespace Vortex.Interop.Direct3D
             uint colorKey, out Direct3DTexture9 texture)
         {
             texture = null;
-            Bitmap image;
+            Bitmap image = null;
+            Rectangle imageRegion;
             try
             {
+                // Under libgdiplus data that is no image fails only when the size is read.
                 image = new Bitmap(new MemoryStream(data));
+                imageRegion = new Rectangle(0, 0, image.Width, image.Height);
             }
             catch (ArgumentException)
             {
+                image?.Dispose();
                 return InvalidData;
             }
             using (image)
             {
-                width = width == Default_NonPow2 || width == Default ? (uint)image.Width : width;
-                height = height == Default_NonPow2 || height == Default ? (uint)image.Height : height;
+                width = width == Default_NonPow2 || width == Default ? (uint)imageRegion.Width : width;
+                height = height == Default_NonPow2 || height == Default ? (uint)imageRegion.Height : height;
                 HResult result = device.CreateTexture(width, height, 1, usage, format, pool, out texture);
                 if (result.IsFailed) return result;
 
                 Direct3DSurface9 surface;
                 texture.GetSurfaceLevel(0, out surface);
-                Rectangle imageRegion = new Rectangle(0, 0, image.Width, image.Height);
                 BitmapData bits = image.LockBits(imageRegion, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                 unsafe
                 {

@@ -1,8 +1,8 @@
 // Stand-in: part of the stand-in for Direct3D 9, D3DX, DirectInput 8 and Win32 (see README.md).
 
 using System;
-using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
 namespace Vortex.Interop.Direct3D
@@ -19,8 +19,9 @@ namespace Vortex.Interop.Direct3D
         private readonly int _pitch;
         private IntPtr _bits;
         private readonly bool _ownsMemory;
-        private readonly Dictionary<IntPtr, Graphics> _openGraphics = new Dictionary<IntPtr, Graphics>();
         private Bitmap _dcBitmap;
+        private Graphics _dcGraphics;
+        private IntPtr _dc;
 
         internal Direct3DSurface9(uint width, uint height, PixelFormat format)
         {
@@ -88,34 +89,55 @@ namespace Vortex.Interop.Direct3D
         }
 
         /// <summary>
-        /// Gives a GDI+ device context that draws into this surface's memory (32-bit formats only).
+        /// Gives a GDI+ device context over a bitmap copy of this surface (32-bit formats only);
+        /// <see cref="ReleaseDC"/> copies what was drawn back in the surface's format.
+        /// libgdiplus draws a Format32bppArgb bitmap made over outside memory into a copy of its
+        /// own, so the bitmap keeps its own memory and the pixels are copied both ways.
         /// </summary>
         public HResult GetDC(out IntPtr hdc)
         {
             hdc = IntPtr.Zero;
             if (PixelCodec.GetPixelSize(_format) != 4 || null != _dcBitmap) return HResult.InvalidCall;
-            _dcBitmap = new Bitmap((int)_width, (int)_height, _pitch,
-                _format == PixelFormat.A8R8G8B8 ? System.Drawing.Imaging.PixelFormat.Format32bppArgb : System.Drawing.Imaging.PixelFormat.Format32bppRgb,
-                _bits);
-            Graphics graphics = Graphics.FromImage(_dcBitmap);
-            hdc = graphics.GetHdc();
-            _openGraphics[hdc] = graphics;
+            _dcBitmap = new Bitmap((int)_width, (int)_height,
+                _format == PixelFormat.A8R8G8B8 ? System.Drawing.Imaging.PixelFormat.Format32bppArgb : System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+            CopyDCBitmap(ImageLockMode.WriteOnly);
+            _dcGraphics = Graphics.FromImage(_dcBitmap);
+            hdc = _dc = _dcGraphics.GetHdc();
             return HResult.Ok;
         }
 
         /// <summary>
-        /// Ends the drawing that <see cref="GetDC"/> began.
+        /// Ends the drawing that <see cref="GetDC"/> began. It takes the context that GetDC gave, or
+        /// that of a Graphics made from it with Graphics.FromHdc: under libgdiplus that Graphics
+        /// gives its own handle, released here so that it can be disposed.
         /// </summary>
         public HResult ReleaseDC(IntPtr hdc)
         {
-            Graphics graphics;
-            if (!_openGraphics.TryGetValue(hdc, out graphics)) return HResult.InvalidCall;
-            _openGraphics.Remove(hdc);
-            graphics.ReleaseHdc(hdc);
-            graphics.Dispose();
+            if (null == _dcBitmap || (hdc != _dc && GdipReleaseDC(hdc, hdc) != 0)) return HResult.InvalidCall;
+            _dcGraphics.ReleaseHdc(_dc);
+            _dcGraphics.Dispose();
+            CopyDCBitmap(ImageLockMode.ReadOnly);
             _dcBitmap.Dispose();
             _dcBitmap = null;
             return HResult.Ok;
+        }
+
+        [DllImport("gdiplus")]
+        private static extern int GdipReleaseDC(IntPtr graphics, IntPtr hdc);
+
+        /// <summary>
+        /// Copies the surface's memory into the DC's bitmap (WriteOnly) or back (ReadOnly).
+        /// </summary>
+        private unsafe void CopyDCBitmap(ImageLockMode mode)
+        {
+            BitmapData data = _dcBitmap.LockBits(Region, mode, _dcBitmap.PixelFormat);
+            for (int y = 0; y < _height; y++)
+            {
+                byte* surfaceRow = (byte*)_bits + y * _pitch, bitmapRow = (byte*)data.Scan0 + y * data.Stride;
+                if (mode == ImageLockMode.WriteOnly) Buffer.MemoryCopy(surfaceRow, bitmapRow, _pitch, _pitch);
+                else Buffer.MemoryCopy(bitmapRow, surfaceRow, _pitch, _pitch);
+            }
+            _dcBitmap.UnlockBits(data);
         }
 
         /// <summary>
