@@ -247,8 +247,8 @@ namespace Vortex.Drawing
 
         /// <summary>
         /// Primitive count follows from the index count per topology. For example, 6 indices make 2
-        /// triangles in a list, 5 indices make 3 triangles in a strip or fan and 3 lines in a line strip. Unlisted types
-        /// yield 0.
+        /// triangles in a list, 5 indices make 3 triangles in a strip or fan and 3 lines in a line
+        /// strip. Unlisted types yield 0.
         /// </summary>
         public static int CalculatePrimitiveCount(PrimitiveType primitiveType, int indexCount)
         {
