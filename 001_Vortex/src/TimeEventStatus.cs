@@ -79,7 +79,7 @@ namespace Vortex
 					}
 					else {
 						_pulseTimeEllapsed += timeDelta;
-						if (_pulseTimeEllapsed > _pulseTime) {
+						if (_pulseTimeEllapsed >= _pulseTime) {
 							// Keeping the remainder stops pulses from drifting. With pulse 0.5 and
 							// 0.7 accumulated, 0.2 carries into the next pulse.
 							_pulseTimeEllapsed %= _pulseTime;

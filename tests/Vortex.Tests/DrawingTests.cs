@@ -103,6 +103,13 @@ namespace Vortex.Tests
 						canvas.DrawFilledRect(0, 0, 5, 5, ColorU.White);
 					});
 					Assert.Equal(new Vector2(1, 0), StagedVertex(window.Canvas, 1).UV1);
+					// A sprite takes the Z of its scope, not the one an earlier batch left.
+					window.Frame(canvas =>
+					{
+						using (canvas <= 0.9f) canvas.DrawFilledRect(0, 0, 5, 5, ColorU.White);
+						using (canvas <= 0.25f) canvas.DrawSprite(20, 20, grid[0], ColorU.White);
+					});
+					Assert.Equal(0.25f, StagedVertex(window.Canvas, 3).Z);
 				}
 				Assert.Throws<FileNotFoundException>(() => new Texture("{data}\\missing.png"));
 				Assert.Throws<InvalidOperationException>(() => new Texture("{data}\\sample.txt"));
@@ -156,6 +163,8 @@ namespace Vortex.Tests
 			using (var auto = new AutoTargetTexture(window.Device.Context))
 			using (var texture = new Texture(new Bitmap(2, 2)))
 			{
+				// A shared-Z target borrows the context's Z-buffer from the start.
+				Assert.True(auto.HasZBuffer);
 				texture.Surface.SetData(new[] { unchecked((int)0xFF00FF00), 0, 0, 0 }, PixelFormat.A8R8G8B8);
 				int resets = 0;
 				window.Device.AfterReset += device => resets++;
@@ -254,6 +263,14 @@ namespace Vortex.Tests
 					strip.Update();
 					window.Frame(canvas => canvas.DrawBuffer(strip));
 					Assert.Equal(2, window[DeviceCounter.PrimitivesDrawn]);
+					// Two strips never run into one, which would bridge them with two more triangles.
+					var quad = new[] { new Vertex2D(Vector2.Zero), new Vertex2D(Vector2.UnitX), new Vertex2D(Vector2.UnitY), new Vertex2D(Vector2.Unit) };
+					window.Frame(canvas =>
+					{
+						canvas.DrawPrimitives(null, quad, PrimitiveType.TriangleStrip, DrawingFlags.None);
+						canvas.DrawPrimitives(null, quad, PrimitiveType.TriangleStrip, DrawingFlags.None);
+					});
+					Assert.Equal(4, window[DeviceCounter.PrimitivesDrawn]);
 				}
 			}
 		}
@@ -353,6 +370,9 @@ namespace Vortex.Tests
 				Assert.Equal(8, system.Collection.Count);
 				window.Frame(canvas => system.Collection.Draw(canvas, false));
 				Assert.Equal(8 * 4, window[DeviceCounter.VerticesDrawn]);
+				Vector2 newest = StagedVertex(window.Canvas, 7 * 4).XY;
+				window.Frame(canvas => system.Collection.Draw(canvas, true));
+				Assert.Equal(newest, StagedVertex(window.Canvas, 0).XY);
 
 				system.Update(0.6f);
 				Assert.Equal(0, system.Collection.Count);

@@ -68,10 +68,11 @@ namespace Vortex.Tests
 
 			timeLine.Update(0.25f);
 			Assert.Empty(calls);
-			timeLine.Update(0.5f);
-			Assert.Equal(new[] { 0.75f }, calls);
+			// Reaching the pulse time is enough.
+			timeLine.Update(0.25f);
+			Assert.Equal(new[] { 0.5f }, calls);
 			timeLine.Update(2f);
-			Assert.Equal(new[] { 0.75f, 2f }, calls);
+			Assert.Equal(new[] { 0.5f, 2f }, calls);
 			Assert.True(status.IsComplete);
 			Assert.Equal(1f, status.Progress);
 

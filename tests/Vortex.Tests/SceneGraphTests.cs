@@ -163,6 +163,18 @@ namespace Vortex.Tests
 				Assert.False(name.IsFocused);
 				window.Type("x");
 				Assert.Equal("cedf", name.Text);
+
+				// A click bubbles on to the parent when its element lets it, and a double click reaches the element.
+				Element cancel = scene.FindElementById("cancel");
+				int panelClicks = 0, doubleClicks = 0;
+				scene.FindElementById("panel").OnClick += (sender, info) => panelClicks++;
+				cancel.OnDoubleClick += (sender, info) => doubleClicks++;
+				cancel.IsEventBubblingEnabled = true;
+				window.Click(150, 45);
+				Assert.Equal(1, panelClicks);
+				XInput.Button(1, true);
+				XInput.Button(1, false);
+				Assert.Equal(1, doubleClicks);
 			}
 		}
 

@@ -36,6 +36,10 @@ namespace Vortex.Drawing
 			_targetToMatch = targetToMatch;
 			System.Drawing.Size targetsize = targetToMatch.Size;
 			InitializeTargetTexture(targetsize.Width, targetsize.Height, targetToMatch.Format, usage == DrawingTargetZUsage.Own);
+			if (usage == DrawingTargetZUsage.Shared)
+			{
+				this._sharedZBuffer = targetToMatch.TargetData.ZBuffer;
+			}
 
 			// subscribe to target events
 			_targetToMatch.OnResizeSurface += delegate (IDrawingTarget target)

@@ -126,8 +126,10 @@ namespace Vortex.Drawing
         /// <param name="location">returns pointer to vertex array and index array</param>
         public unsafe void AllocateFragment(VertexFragment fragment, out FragmentLocation location)
         {
-            // If batch is open and fragment specified wouldn't fit this batch, close this and create new batch
-            if (this._batchIsOpened && (fragment.VertexCount + this._vertexCount > this._maxVertexCount || fragment.IndexCount + this._indexCount > this._maxIndexCount || fragment.PrimitiveType != this._primitiveType))
+            // If batch is open and fragment specified wouldn't fit this batch, close this and create new batch;
+            // a strip or fan always starts its own batch, as joined to another it would bridge the two shapes
+            bool isStripOrFan = fragment.PrimitiveType == PrimitiveType.ListStrip || fragment.PrimitiveType == PrimitiveType.TriangleStrip || fragment.PrimitiveType == PrimitiveType.TriangleFan;
+            if (this._batchIsOpened && (isStripOrFan || fragment.VertexCount + this._vertexCount > this._maxVertexCount || fragment.IndexCount + this._indexCount > this._maxIndexCount || fragment.PrimitiveType != this._primitiveType))
             {
                 // Close batch
                 this.EndBatch();

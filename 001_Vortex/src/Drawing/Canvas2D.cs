@@ -1479,6 +1479,7 @@ namespace Vortex.Drawing
             (vertices + 3)->XY = region.LeftBottom;
             (vertices + 3)->Color = colorTint;
             (vertices + 3)->UV1 = texRegion.LeftBottom;
+            (vertices + 3)->Z = (vertices + 2)->Z = (vertices + 1)->Z = vertices->Z = _Z;
 
             if (null != _currentBrush)
             {
@@ -1560,6 +1561,7 @@ namespace Vortex.Drawing
             (vertices + 3)->XY = screenRect.LeftBottom;
             (vertices + 3)->Color = colorTint;
             (vertices + 3)->UV1 = texRect.LeftBottom;
+            (vertices + 3)->Z = (vertices + 2)->Z = (vertices + 1)->Z = vertices->Z = _Z;
 
             if (null != _currentBrush)
             {

@@ -45,6 +45,8 @@ namespace Vortex.Input
 
 		event MouseButtonActionHandler ButtonUp;
 
+		event MouseButtonActionHandler DoubleClick;
+
 		event MouseMoveActionHandler Move;
 
 		event MouseWheelActionHandler Wheel;

@@ -29,6 +29,7 @@ namespace Vortex.SceneGraph
 
 			_sceneManager.Mouse.ButtonDown += this.MouseButtonDown;
 			_sceneManager.Mouse.ButtonUp += this.MouseButtonUp;
+			_sceneManager.Mouse.DoubleClick += this.MouseDoubleClick;
 			_sceneManager.Mouse.Move += this.MouseMove;
 			_sceneManager.Mouse.Wheel += this.MouseWheel;
 
@@ -204,9 +205,8 @@ namespace Vortex.SceneGraph
 			if (!originalTarget.IsEnabled || !originalTarget.IsVisible)
 				return;
 
-			// The loop runs only once for the original target, since target is set to null after
-			// the first pass.
-			for (Element target = originalTarget; null != target; target = null)
+			// With bubbling the event goes on from the original target up through its parents.
+			for (Element target = originalTarget; null != target; target = bubbleEvents ? target.Parent : null)
 			{
 				var targetScreenMatrix = target.ScreenTransform;
 
@@ -235,6 +235,14 @@ namespace Vortex.SceneGraph
 			// held.
 			if (_captureButton == info.Button)
 				this.ReleaseCapture(false);
+		}
+
+		void MouseDoubleClick(MouseButtonActionInfo info)
+		{
+			this.UpdateMousePointer(info.Location);
+
+			if (null != _hoveredElement)
+				this.RaiseMouseEvent(_hoveredElement, MouseEventType.DoubleClick, info.Button, 0, true);
 		}
 
 		void MouseMove(MouseMoveActionInfo info)

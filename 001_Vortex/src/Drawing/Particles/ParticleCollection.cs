@@ -71,10 +71,10 @@ namespace Vortex.Drawing.Particles
 
 		public void Draw(Canvas2D canvas, bool reverseOrder)
 		{
-			// Particles are drawn in list order, which is emission order with dead ones removed.
-			foreach (BaseParticle particle in m_Particles)
+			// The list is in emission order with dead ones removed; reverse order draws the newest first.
+			for (int n = 0; n < m_Particles.Count; ++n)
 			{
-				canvas.DrawSpriteEntity(particle);
+				canvas.DrawSpriteEntity(m_Particles[reverseOrder ? m_Particles.Count - 1 - n : n]);
 			}
 		}
 	}
