@@ -166,8 +166,12 @@ namespace Vortex
 
 		internal void ShowCursor()
 		{
-			Cursor.Show();
-			cursorHidden = false;
+			// Only a hidden cursor is shown, so the Windows count stays balanced.
+			if( cursorHidden )
+			{
+				Cursor.Show();
+				cursorHidden = false;
+			}
 		}
 
 		private class GameForm : Form

@@ -67,10 +67,10 @@ namespace Vortex
 				// the final callback.
 				_ellapsed = Math.Min(_ellapsed + timeDelta, _lifeTime);
 				if (_ellapsed == _lifeTime) {
-					// The final callback runs before the flag is set, so IsComplete reads false
-					// inside it.
-					_event.Callback(this);
+					// The flag is set before the final callback, so IsComplete reads true inside
+					// it.
 					_complete = true;
+					_event.Callback(this);
 				}
 				else {
 					// A zero pulse time means a callback on every update until completion.

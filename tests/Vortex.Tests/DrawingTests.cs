@@ -121,11 +121,18 @@ namespace Vortex.Tests
 		/// </summary>
 		private static unsafe Vertex2D StagedVertex(Canvas2D canvas, int index)
 		{
+			return ((Vertex2D*)Staged(canvas, "_vertexDataPtr"))[index];
+		}
+
+		/// <summary>
+		/// The memory in which the canvas's renderer stages vertices or indices.
+		/// </summary>
+		private static IntPtr Staged(Canvas2D canvas, string field)
+		{
 			const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 			object renderer = typeof(Canvas2D).GetField("_renderer", Private).GetValue(canvas);
 			object stream = renderer.GetType().GetField("_stream", Private).GetValue(renderer);
-			var vertices = (IntPtr)stream.GetType().GetField("_vertexDataPtr", Private).GetValue(stream);
-			return ((Vertex2D*)vertices)[index];
+			return (IntPtr)stream.GetType().GetField(field, Private).GetValue(stream);
 		}
 
 		[Fact]
@@ -161,6 +168,7 @@ namespace Vortex.Tests
 			using (var window = new TestWindow())
 			using (var target = new TargetTexture(32, 16))
 			using (var auto = new AutoTargetTexture(window.Device.Context))
+			using (var discarded = new AutoTargetTexture(window.Device.Context))
 			using (var texture = new Texture(new Bitmap(2, 2)))
 			{
 				// A shared-Z target borrows the context's Z-buffer from the start.
@@ -180,8 +188,11 @@ namespace Vortex.Tests
 				Assert.Equal(Color.FromArgb(0, 0, 0), TestWindow.Pixel(window.Device.Context.Backbuffer, 0, 0));
 
 				// Resizing the primary context resets the device: target textures are made anew,
-				// the automatic one at the new size, and textures keep their pixels.
+				// the automatic one at the new size (one disposed before stays as it was), and
+				// textures keep their pixels.
+				discarded.Dispose();
 				window.Device.Context.Resize(200, 100);
+				Assert.Equal(new Size(160, 120), discarded.Size);
 				Assert.Equal(1, resets);
 				Assert.Equal(new Size(200, 100), window.Device.Context.Backbuffer.Size);
 				Assert.Equal(new Size(200, 100), auto.Size);
@@ -212,6 +223,12 @@ namespace Vortex.Tests
 				{
 					Assert.Equal(Color.FromArgb(255, 0, 0), copy.GetPixel(0, 0));
 				}
+				// An array is read and written from its start index on.
+				int[] row = { 1, 2, 3 };
+				texture.Surface.GetData(new Rectangle(3, 3, 1, 1), row, 1, 1, PixelFormat.A8R8G8B8);
+				Assert.Equal(new[] { 1, unchecked((int)0xFF0A141E), 3 }, row);
+				texture.Surface.SetData(new Rectangle(1, 1, 1, 1), new[] { 0, unchecked((int)0xFF00FF00) }, 1, 1, PixelFormat.A8R8G8B8);
+				Assert.Equal(Color.FromArgb(0, 255, 0), TestWindow.Pixel(texture.Surface, 1, 1));
 				Assert.Throws<ArgumentException>(() => texture.Surface.GetData<int>(new Rectangle(3, 3, 2, 2), PixelFormat.A8R8G8B8));
 				Assert.Throws<ArgumentException>(() => texture.Surface.GetData<short>(PixelFormat.A8R8G8B8));
 			}
@@ -226,7 +243,6 @@ namespace Vortex.Tests
 				Graphics graphics = texture.Surface.LockGraphics();
 				graphics.FillRectangle(Brushes.Red, 0, 0, 2, 2);
 				texture.Surface.UnlockGraphics(graphics);
-				graphics.Dispose();
 				Assert.Equal(Color.FromArgb(255, 0, 0), TestWindow.Pixel(texture.Surface, 1, 1));
 				Assert.Equal(Color.FromArgb(0, 0, 0, 0), TestWindow.Pixel(texture.Surface, 2, 2));
 
@@ -313,7 +329,7 @@ namespace Vortex.Tests
 		}
 
 		[Fact]
-		public void LineStylesDrawStrokedQuadsWithTheStrokeTexture()
+		public unsafe void LineStylesDrawStrokedQuadsWithTheStrokeTexture()
 		{
 			using (var window = new TestWindow())
 			{
@@ -329,6 +345,13 @@ namespace Vortex.Tests
 				// One quad a segment; a line of no length adds nothing.
 				Assert.Equal((1 + 4 + 2) * 4, window[DeviceCounter.VerticesDrawn]);
 				Assert.Equal(1, window[DeviceCounter.BatchesRendered]);
+
+				// An open polyline of three points has two segments and one joint: 15 indices, and none past them.
+				ushort* indices = (ushort*)Staged(window.Canvas, "_indexDataPtr");
+				indices[15] = 0xFFFF;
+				window.Frame(canvas => canvas.DrawPolylineExperimental(new[] { new Vector2(0, 0), new Vector2(5, 5), new Vector2(9, 0) }, 0, 3, style, ColorU.White, false));
+				Assert.Equal(15, window[DeviceCounter.IndicesDrawn]);
+				Assert.Equal(0xFFFF, indices[15]);
 			}
 		}
 

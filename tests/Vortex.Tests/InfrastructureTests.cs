@@ -63,8 +63,9 @@ namespace Vortex.Tests
 		public void TimeEventsFireOnPulseAndAtEndOfLife()
 		{
 			var calls = new List<float>();
+			var completes = new List<bool>();
 			var timeLine = new TimeLine();
-			TimeEventStatus status = timeLine.Add(new TimeEvent(s => calls.Add(s.Ellapsed)), 2f, 0.5f);
+			TimeEventStatus status = timeLine.Add(new TimeEvent(s => { calls.Add(s.Ellapsed); completes.Add(s.IsComplete); }), 2f, 0.5f);
 
 			timeLine.Update(0.25f);
 			Assert.Empty(calls);
@@ -73,6 +74,8 @@ namespace Vortex.Tests
 			Assert.Equal(new[] { 0.5f }, calls);
 			timeLine.Update(2f);
 			Assert.Equal(new[] { 0.5f, 2f }, calls);
+			// The final call is told apart from a pulse.
+			Assert.Equal(new[] { false, true }, completes);
 			Assert.True(status.IsComplete);
 			Assert.Equal(1f, status.Progress);
 

@@ -111,6 +111,18 @@ namespace Vortex.Tests
 				Assert.Equal(12f, scene.FindElementById("title").Style.Get<SpriteFont>(Styles.TextFont).LineHeight);
 				Assert.Equal(Gray(1), ok.Style.Get<ColorU>(Styles.BackgroundColor));
 
+				// A new style class takes over another's states whole, and merges in only the states it has.
+				var copy = new StyleClass(scene.StyleSheet, "copy");
+				copy.Inherit(scene.StyleSheet["Button"]);
+				Assert.Equal(Gray(2), copy[StyleState.Hovered][Styles.BackgroundColor].Value);
+				Assert.Null(copy[StyleState.Pressed]);
+				copy.Merge(scene.StyleSheet["#ok"]);
+				Assert.Equal(Gray(30), copy[StyleState.Undefined][Styles.TextColor].Value);
+
+				// An exact type match leaves out subclasses: buttons, check boxes and inputs are labels too.
+				Assert.Same(scene.FindElementById("title"), Assert.Single(scene.FindElements<Label>()));
+				Assert.Equal(5, scene.FindElements<Label>(false, true).Count);
+
 				Assert.Throws<SceneLayoutXmlException>(() => new BrokenScene());
 				Assert.Throws<StyleSheetException>(() => scene.StyleSheet.ParseCSS("Button:shaking { text-color: Red; }"));
 				Assert.Throws<StyleSheetException>(() => scene.StyleSheet.ParseCSS("Button { no-such-property: 1; }"));
@@ -191,6 +203,9 @@ namespace Vortex.Tests
 				Assert.Equal(2, screens.SceneStackSize);
 				Assert.Same(second, screens.CurrentScene);
 
+				// A text element without a font is measured and drawn in the default font.
+				var caption = new TextElement { Text = "Hi", Font = null };
+				second.AddChild(caption);
 				var overlay = new OverlayScene();
 				var modal = new OverlayScene();
 				screens.AddOverlayScene(overlay);
@@ -206,6 +221,7 @@ namespace Vortex.Tests
 				screens.Update(0.15f);
 				window.Window.Frame(canvas => screens.Draw(canvas));
 				Assert.Equal(4, verticesDuringEffect - window.Window[DeviceCounter.VerticesDrawn]);
+				Assert.Equal(Canvas2D.MeasureText(SpriteFont.Default, "Hi"), caption.ElementBounds.RightBottom);
 
 				screens.RemoveModalScene(modal);
 				screens.RemoveOverlayScene(overlay);

@@ -82,10 +82,11 @@ namespace Vortex.Debugging
 			String[] resources = assembly.GetManifestResourceNames();
 
 			// reads the log file template from the embedded resources
-			Stream stream = assembly.GetManifestResourceStream("Vortex.Debugging.logfile.template");
-
-			StreamReader streamReader = new StreamReader(stream);
-			_logWriter.Write(streamReader.ReadToEnd());
+			using (Stream stream = assembly.GetManifestResourceStream("Vortex.Debugging.logfile.template"))
+			using (StreamReader streamReader = new StreamReader(stream))
+			{
+				_logWriter.Write(streamReader.ReadToEnd());
+			}
 		}
 
 		/// <summary>

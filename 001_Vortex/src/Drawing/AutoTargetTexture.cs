@@ -42,7 +42,7 @@ namespace Vortex.Drawing
 			}
 
 			// subscribe to target events
-			_targetToMatch.OnResizeSurface += delegate (IDrawingTarget target)
+			_targetToMatch.OnResizeSurface += _onResize = delegate (IDrawingTarget target)
 			{
 				// On resize the texture is freed and created again with the new size of the
 				// matched target, then its own listeners are told about the resize.
@@ -51,7 +51,7 @@ namespace Vortex.Drawing
 					usage == DrawingTargetZUsage.Own);
 				InvokeSurfaceResizeEvent();
 			};
-			_targetToMatch.OnCreateSurface += delegate (IDrawingTarget target)
+			_targetToMatch.OnCreateSurface += _onCreate = delegate (IDrawingTarget target)
 			{
 				// The Z-buffer of the matched target is only borrowed in shared mode; in own mode
 				// the texture keeps the Z-buffer it created itself.
@@ -60,7 +60,7 @@ namespace Vortex.Drawing
 					this._sharedZBuffer = target.TargetData.ZBuffer;
 				}
 			};
-			_targetToMatch.OnDestroySurface += delegate (IDrawingTarget target)
+			_targetToMatch.OnDestroySurface += _onDestroy = delegate (IDrawingTarget target)
 			{
 				if (usage == DrawingTargetZUsage.Shared)
 				{
@@ -72,8 +72,24 @@ namespace Vortex.Drawing
 		}
 
 		/// <summary>
+		/// Stops following the matched target, then frees the texture.
+		/// </summary>
+		public override void Dispose()
+		{
+			_targetToMatch.OnResizeSurface -= _onResize;
+			_targetToMatch.OnCreateSurface -= _onCreate;
+			_targetToMatch.OnDestroySurface -= _onDestroy;
+			base.Dispose();
+		}
+
+		/// <summary>
 		/// Target to match
 		/// </summary>
 		private IDrawingTarget _targetToMatch;
+
+		/// <summary>
+		/// Handlers of the matched target's events
+		/// </summary>
+		private DrawingTargetEventHandler _onResize, _onCreate, _onDestroy;
 	}
 }

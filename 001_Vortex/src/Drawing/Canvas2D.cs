@@ -2040,7 +2040,7 @@ namespace Vortex.Drawing
 
 
             ushort* jointIndices = location.Indices + joinCount * 6;
-            for (int i = 0; i < elementCount - 1; i++)
+            for (int i = 0; i < joinCount - 1; i++)
             {
                 AddPolylineSegmentJoint(jointIndices, location.Vertices, location.BaseIndex, i, i + 1);
                 jointIndices += 3;

@@ -61,7 +61,7 @@ namespace Vortex.Drawing
 			AfterDeviceReset();
 		}
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			if (!_disposed)
 			{

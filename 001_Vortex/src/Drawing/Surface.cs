@@ -178,51 +178,63 @@ namespace Vortex.Drawing
             }
             
             // The array is pinned so its address stays fixed while the native calls and the copy
-            // loop use the raw pointer.
+            // loop use the raw pointer, which starts at the element startIndex.
             GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
-            void* pData = handle.AddrOfPinnedObject().ToPointer();
-
-            HResult hr;
-            if (setOperation)
+            try
             {
-                // The source pitch is region width times element size because the array rows are
-                // packed; virtualRegion addresses the array from its own origin, not from the
-                // surface position.
-                hr = D3DX.LoadSurfaceFromMemory(_surface, region, pData, dataFormat, (uint)(region.Width * structSize), virtualRegion, D3DX.Default, 0);
-                Watcher.AssertCritical(hr, "LoadSurfaceFromMemory for set T[] data");
-            }
-            else
-            {
-                Direct3DSurface9 tmpSurface = default(Direct3DSurface9);
-                // For a read, the region is first converted into a system-memory surface in
-                // dataFormat, so the conversion happens on the device and the temporary surface
-                // can be locked for the CPU.
-                hr = _device.ApiRef.CreateOffscreenPlainSurface((uint)region.Width, (uint)region.Height, dataFormat, D3DPool.SystemMemory, ref tmpSurface);
-                Watcher.AssertCritical(hr, "CreateOffscreenPlainSurface for get get[] data");
-                hr = D3DX.LoadSurfaceFromSurface(tmpSurface, virtualRegion, _surface, region, D3DX.Default, 0);
-                Watcher.AssertCritical(hr, "LoadSurfaceFromMemory for get T[] data");
+                void* pData = Marshal.UnsafeAddrOfPinnedArrayElement(data, startIndex).ToPointer();
 
-                D3DLockedRect lr = default(D3DLockedRect);
-                hr = tmpSurface.LockRect(virtualRegion, D3DLock.ReadOnly, ref lr);
-                Watcher.AssertCritical(hr, "Unable to lock temp surface");
-                byte* src = (byte*)lr.pBits;
-                byte* dst = (byte*)pData;
-                int rowSize = structSize * virtualRegion.Width;
-                // Copies row by row because the locked pitch can be wider than a packed row; the
-                // source moves by Pitch and the destination by rowSize.
-                for (int row = 0; row < virtualRegion.Height; row++)
+                HResult hr;
+                if (setOperation)
                 {
-                    for (int i = 0; i < rowSize; i++)
-                    {
-                        dst[i] = src[i];
-                    }
-                    dst += rowSize;
-                    src += lr.Pitch;
+                    // The source pitch is region width times element size because the array rows are
+                    // packed; virtualRegion addresses the array from its own origin, not from the
+                    // surface position.
+                    hr = D3DX.LoadSurfaceFromMemory(_surface, region, pData, dataFormat, (uint)(region.Width * structSize), virtualRegion, D3DX.Default, 0);
+                    Watcher.AssertCritical(hr, "LoadSurfaceFromMemory for set T[] data");
                 }
-                tmpSurface.UnlockRect();
-                tmpSurface.Dispose();
+                else
+                {
+                    Direct3DSurface9 tmpSurface = default(Direct3DSurface9);
+                    // For a read, the region is first converted into a system-memory surface in
+                    // dataFormat, so the conversion happens on the device and the temporary surface
+                    // can be locked for the CPU.
+                    hr = _device.ApiRef.CreateOffscreenPlainSurface((uint)region.Width, (uint)region.Height, dataFormat, D3DPool.SystemMemory, ref tmpSurface);
+                    Watcher.AssertCritical(hr, "CreateOffscreenPlainSurface for get get[] data");
+                    try
+                    {
+                        hr = D3DX.LoadSurfaceFromSurface(tmpSurface, virtualRegion, _surface, region, D3DX.Default, 0);
+                        Watcher.AssertCritical(hr, "LoadSurfaceFromMemory for get T[] data");
+
+                        D3DLockedRect lr = default(D3DLockedRect);
+                        hr = tmpSurface.LockRect(virtualRegion, D3DLock.ReadOnly, ref lr);
+                        Watcher.AssertCritical(hr, "Unable to lock temp surface");
+                        byte* src = (byte*)lr.pBits;
+                        byte* dst = (byte*)pData;
+                        int rowSize = structSize * virtualRegion.Width;
+                        // Copies row by row because the locked pitch can be wider than a packed row; the
+                        // source moves by Pitch and the destination by rowSize.
+                        for (int row = 0; row < virtualRegion.Height; row++)
+                        {
+                            for (int i = 0; i < rowSize; i++)
+                            {
+                                dst[i] = src[i];
+                            }
+                            dst += rowSize;
+                            src += lr.Pitch;
+                        }
+                        tmpSurface.UnlockRect();
+                    }
+                    finally
+                    {
+                        tmpSurface.Dispose();
+                    }
+                }
             }
-            handle.Free();
+            finally
+            {
+                handle.Free();
+            }
         }
         #endregion
 
@@ -270,31 +282,37 @@ namespace Vortex.Drawing
             Direct3DSurface9 tempSurface = default(Direct3DSurface9);
             hr = _device.ApiRef.CreateOffscreenPlainSurface((uint)targetRegion.Width, (uint)targetRegion.Height, pixelFormat, D3DPool.SystemMemory, ref tempSurface);
             Watcher.AssertCritical(hr, "CreateOffscreenPlainSurface for get GetBitmapData data");
-            hr = D3DX.LoadSurfaceFromSurface(tempSurface, tempRegion, _surface, sourceRegion, D3DX.Default, 0);
-            Watcher.AssertCritical(hr, "LoadSurfaceFromMemory for get GetBitmapData data"); 
-            D3DLockedRect lr = default(D3DLockedRect);
-            hr = tempSurface.LockRect(tempRegion, D3DLock.ReadOnly, ref lr);
-            Watcher.AssertCritical(hr, "Unable to lock temp surface");
-            byte* src = (byte*)lr.pBits;
-            BitmapData bd = targetBitmap.LockBits(targetRegion, ImageLockMode.WriteOnly, targetBitmap.PixelFormat);
-            byte* dst = (byte*)bd.Scan0.ToPointer();
-            // Bytes per row are taken from the temporary surface's format, which was chosen to
-            // match the bitmap, so the bitmap Stride and the surface Pitch are advanced
-            // separately.
-            int scanLine = ImageHelper.GetPixelSize(pixelFormat) * tempRegion.Width;
-            for (int y = 0; y < tempRegion.Height; y++)
+            try
             {
-                for (int x = 0; x < scanLine; x++)
+                hr = D3DX.LoadSurfaceFromSurface(tempSurface, tempRegion, _surface, sourceRegion, D3DX.Default, 0);
+                Watcher.AssertCritical(hr, "LoadSurfaceFromMemory for get GetBitmapData data"); 
+                D3DLockedRect lr = default(D3DLockedRect);
+                hr = tempSurface.LockRect(tempRegion, D3DLock.ReadOnly, ref lr);
+                Watcher.AssertCritical(hr, "Unable to lock temp surface");
+                byte* src = (byte*)lr.pBits;
+                BitmapData bd = targetBitmap.LockBits(targetRegion, ImageLockMode.WriteOnly, targetBitmap.PixelFormat);
+                byte* dst = (byte*)bd.Scan0.ToPointer();
+                // Bytes per row are taken from the temporary surface's format, which was chosen to
+                // match the bitmap, so the bitmap Stride and the surface Pitch are advanced
+                // separately.
+                int scanLine = ImageHelper.GetPixelSize(pixelFormat) * tempRegion.Width;
+                for (int y = 0; y < tempRegion.Height; y++)
                 {
-                    *(dst + x) = *(src + x);
-                }
+                    for (int x = 0; x < scanLine; x++)
+                    {
+                        *(dst + x) = *(src + x);
+                    }
 
-                dst += bd.Stride;
-                src += lr.Pitch;
+                    dst += bd.Stride;
+                    src += lr.Pitch;
+                }
+                targetBitmap.UnlockBits(bd);
+                tempSurface.UnlockRect();
             }
-            targetBitmap.UnlockBits(bd);
-            tempSurface.UnlockRect();
-            tempSurface.Dispose();
+            finally
+            {
+                tempSurface.Dispose();
+            }
         }
 
         public Bitmap ToBitmap()
@@ -375,13 +393,19 @@ namespace Vortex.Drawing
             // pitch, and the source rectangle starts at zero because Scan0 already points at
             // sourceRegion.
             BitmapData bd = sourceBitmap.LockBits(sourceRegion, ImageLockMode.ReadOnly, sourceBitmap.PixelFormat);
-            HResult hr = D3DX.LoadSurfaceFromMemory(_surface, targetRegion, (void*)bd.Scan0, pixelFormat, (uint)bd.Stride, new Rectangle(Point.Empty, sourceRegion.Size), D3DX.Default, 0);
-            Watcher.AssertCritical(hr, "LoadSurfaceFromMemory for setting surface data from bitmap");
-            sourceBitmap.UnlockBits(bd);
-            
-            if (null != tempBitmap)
+            try
             {
-                tempBitmap.Dispose();
+                HResult hr = D3DX.LoadSurfaceFromMemory(_surface, targetRegion, (void*)bd.Scan0, pixelFormat, (uint)bd.Stride, new Rectangle(Point.Empty, sourceRegion.Size), D3DX.Default, 0);
+                Watcher.AssertCritical(hr, "LoadSurfaceFromMemory for setting surface data from bitmap");
+            }
+            finally
+            {
+                sourceBitmap.UnlockBits(bd);
+            
+                if (null != tempBitmap)
+                {
+                    tempBitmap.Dispose();
+                }
             }
         }
         #endregion
@@ -407,9 +431,13 @@ namespace Vortex.Drawing
         public void UnlockGraphics(SDd.Graphics graphics)
         {
             if (null == graphics) throw new ArgumentNullException("graphics");
-            // The count is decremented only when ReleaseDC succeeds; a failure is only logged, so
-            // the count stays raised.
-            if (_surface.ReleaseDC(graphics.GetHdc()).IsSuccess)
+            // The graphics lets go of its context and is disposed, which flushes its drawing. The
+            // count is decremented only when ReleaseDC succeeds; a failure is only logged, so the
+            // count stays raised.
+            IntPtr hdc = graphics.GetHdc();
+            graphics.ReleaseHdc(hdc);
+            graphics.Dispose();
+            if (_surface.ReleaseDC(hdc).IsSuccess)
             {
                 _lockCount--;
             }

@@ -154,9 +154,9 @@ namespace Vortex.Drawing
 				// fill buffer
 				int size = VertexSize * VertexCount;
 				void* dataptr = null;
-				// Discard is allowed here because the buffer was just created and is filled in
-				// full.
-				HResult hr = _vertexBuffer.Lock(0, (UInt32)size, out dataptr, D3DLockFlags.D3DLOCK_DISCARD);
+				// No lock flags: discard is only for dynamic buffers, and this one was just created
+				// and is filled in full.
+				HResult hr = _vertexBuffer.Lock(0, (UInt32)size, out dataptr, 0);
 				Watcher.Assert(hr, "Lock static vertex buffer");
 				Vertex2D* buffer = (Vertex2D*)dataptr;
 				for (int i = 0; i < _vertexCount; i++)

@@ -241,6 +241,8 @@ namespace Vortex.Input
 		/// </summary>
 		public void Dispose()
 		{
+			_diKeyboard.Unacquire();
+			_diKeyboard.Dispose();
 		}
 
 		#endregion

@@ -38,8 +38,7 @@ namespace Vortex.Resources
 		private string _baseDirectory;
 
 		/// <summary>
-		/// Counted across calls and never reset, so once one file fails validation every later
-		/// Parse on this instance throws too.
+		/// Validation errors of the file being parsed; every Parse counts from zero.
 		/// </summary>
 		private int _errorCount;
 
@@ -101,6 +100,7 @@ namespace Vortex.Resources
 		{
 			// Set default base directory
 			_baseDirectory = baseDirectory;
+			_errorCount = 0;
 			
 			using ( Log.TraceUp( "Loading resources from description [{0}]", fileName ) )
 			{
@@ -232,9 +232,9 @@ namespace Vortex.Resources
 				directoryPath = _baseDirectory + @"\" + directoryPath;
 			}
 			
-			// Dictionary.Add throws if the section already has a directory, so a second Parse on
-			// the same instance that sets the same section fails here.
-			_sectionDirectories.Add( section, directoryPath );
+			// A later Parse on the same instance may set the same section again, and the newer
+			// directory replaces the older one.
+			_sectionDirectories[ section ] = directoryPath;
 		}
 		
 		private void ParseAtlases( XmlNodeList atlases )

@@ -543,7 +543,7 @@ namespace Vortex.SceneGraph
             foreach( Element childItem in scopeElement.Children )
             {
                 Type childType = childItem.GetType();
-                if( ( exactTypeMatch && childType.Equals( searchType ) ) || searchType.IsAssignableFrom( childType ) )
+                if( exactTypeMatch ? childType.Equals( searchType ) : searchType.IsAssignableFrom( childType ) )
                 {
                     T typedItem = (T)childItem;
                     if( rule( typedItem ) )
@@ -1190,7 +1190,7 @@ namespace Vortex.SceneGraph
         public override string ToString()
         {
             return string.Format(
-                                    "{{{0}, Location='{1}, {2}', ChildrenCount={3}, ClassName='{4}', Id='{5}'}}'",
+                                    "{{{0}, Location='{1}, {2}', ChildrenCount={3}, ClassName='{4}', Id='{5}'}}",
                                     this.GetType().FullName,
                                     this.LocationX,
                                     this.LocationY,

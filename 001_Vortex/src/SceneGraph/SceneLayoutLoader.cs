@@ -419,6 +419,12 @@ namespace Vortex.SceneGraph
             
             Type elementType = targetElement.GetType();
             PropertyInfo propertyInfo = elementType.GetProperty (propertyName);
+            if (null == propertyInfo)
+            {
+                throw new SceneLayoutXmlException(
+                    "Unable to find property '{0}' of element type '{1}'",
+                    propertyName, elementType.FullName);
+            }
 
             object propertyValueObj = resolver.ResolveProperty (propertyName, propertyInfo.PropertyType, propertyValue);
 

@@ -44,11 +44,12 @@ namespace Vortex.SceneGraph
         }
 
         /// <summary>
-        /// Only the two render targets are released here; any running switch effect player and the
+        /// The two render targets and any running switch effect player are released here; the
         /// scenes themselves are left as they are.
         /// </summary>
         public void Dispose()
         {
+            if ( null != _switchEffectPlayer ) _switchEffectPlayer.Dispose();
             _primaryTarget.Dispose();
             _backupTarget.Dispose();
         }
@@ -262,7 +263,8 @@ namespace Vortex.SceneGraph
 
             // Swapping makes the backup target hold the frame drawn before the switch, while new
             // content goes into the fresh primary target. Starting a second effect mid-switch
-            // replaces the player and swaps again.
+            // disposes the running player, replaces it and swaps again.
+            if ( null != _switchEffectPlayer ) _switchEffectPlayer.Dispose();
             var swap       = _primaryTarget;
             _primaryTarget = _backupTarget;
             _backupTarget  = swap;

@@ -70,11 +70,11 @@ namespace Vortex.SceneGraph
 		/// <param name="canvas">Canvas that is used for drawing</param>
 		protected override void Draw(Canvas2D canvas)
 		{
-			// A null font falls back to the default font for drawing.
+			// A null font falls back to the default font for measuring and drawing.
 			SpriteFont font = Font ?? SpriteFont.Default;
 			if (!String.IsNullOrEmpty(Text))
 			{
-				Vector2 textMetrics = Canvas2D.MeasureText(Font, Text);
+				Vector2 textMetrics = Canvas2D.MeasureText(font, Text);
 				// calculate positioning offset
 				Vector2 textOffset = Vector2.Zero;
 				TextLayout layout = Layout;

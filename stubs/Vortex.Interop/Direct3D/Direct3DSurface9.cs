@@ -109,11 +109,11 @@ namespace Vortex.Interop.Direct3D
         /// <summary>
         /// Ends the drawing that <see cref="GetDC"/> began. It takes the context that GetDC gave, or
         /// that of a Graphics made from it with Graphics.FromHdc: under libgdiplus that Graphics
-        /// gives its own handle, released here so that it can be disposed.
+        /// gives a handle of its own.
         /// </summary>
         public HResult ReleaseDC(IntPtr hdc)
         {
-            if (null == _dcBitmap || (hdc != _dc && GdipReleaseDC(hdc, hdc) != 0)) return HResult.InvalidCall;
+            if (null == _dcBitmap) return HResult.InvalidCall;
             _dcGraphics.ReleaseHdc(_dc);
             _dcGraphics.Dispose();
             CopyDCBitmap(ImageLockMode.ReadOnly);
@@ -121,9 +121,6 @@ namespace Vortex.Interop.Direct3D
             _dcBitmap = null;
             return HResult.Ok;
         }
-
-        [DllImport("gdiplus")]
-        private static extern int GdipReleaseDC(IntPtr graphics, IntPtr hdc);
 
         /// <summary>
         /// Copies the surface's memory into the DC's bitmap (WriteOnly) or back (ReadOnly).

@@ -87,11 +87,14 @@ namespace Vortex.SceneGraph.CSS
             if (null == styleEntity)
                 throw new ArgumentNullException("styleEntity");
 
-            // Every state slot of this class must already exist. Source slots are passed on as
-            // stored, null included.
+            // A state slot ends up as the source's: empty where the source has none, else a copy
+            // of its values.
             for (int i = 0; i < _styles.Length; ++i)
             {
-                _styles[i].Copy(styleEntity._styles[i]);
+                if (null == styleEntity._styles[i])
+                    _styles[i] = null;
+                else
+                    GetOrCreateStateValueSet((StyleState)i).Copy(styleEntity._styles[i]);
             }
         }
 
@@ -107,10 +110,11 @@ namespace Vortex.SceneGraph.CSS
                 throw new ArgumentNullException("styleEntity");
 
             // Unlike Inherit, this combines with the existing values rather than replacing them.
-            // The same slot precondition applies.
+            // A state the source has no values for is left as it is.
             for (int i = 0; i < _styles.Length; ++i)
             {
-                _styles[i].Merge(styleEntity._styles[i]);
+                if (null != styleEntity._styles[i])
+                    GetOrCreateStateValueSet((StyleState)i).Merge(styleEntity._styles[i]);
             }
         }
     }
