@@ -6,17 +6,17 @@ internal partial class Module1 {
     [global::System.Runtime.CompilerServices.FixedAddressValueType]
     internal static int unloadStarted;
     [global::System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static global::b.Progress.State initProgressManaged;
+    internal static global::CrtImplementationDetails.Progress.State initProgressManaged;
     [global::System.Runtime.CompilerServices.FixedAddressValueType]
     internal static bool moduleInitialized;
     [global::System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static global::b.Progress.State uninitProgressNative;
+    internal static global::CrtImplementationDetails.Progress.State uninitProgressNative;
     [global::System.Runtime.CompilerServices.FixedAddressValueType]
     internal static int unloadHandlerEnabled;
     [global::System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static global::b.Progress.State uninitProgressManaged;
+    internal static global::CrtImplementationDetails.Progress.State uninitProgressManaged;
     [global::System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static global::b.Progress.State initProgressNative;
+    internal static global::CrtImplementationDetails.Progress.State initProgressNative;
     [global::System.Runtime.CompilerServices.FixedAddressValueType]
     internal static uint __exit_list_size_app_domain;
     [global::System.Runtime.CompilerServices.FixedAddressValueType]
@@ -155,16 +155,16 @@ internal partial class Module1 {
         return !IsInProcessAttach() && !IsInProcessDetach();
     }
     internal static void ThrowNestedModuleLoadException(global::System.Exception innerException, global::System.Exception nestedException) {
-        throw new global::b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new global::CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
     internal static void ThrowModuleLoadException(string errorMessage) {
-        throw new global::b.ModuleLoadException(errorMessage);
+        throw new global::CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
     internal static void ThrowModuleLoadException(string errorMessage, global::System.Exception innerException) {
-        throw new global::b.ModuleLoadException(errorMessage, innerException);
+        throw new global::CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
     internal static void RegisterModuleUninitializer(global::System.EventHandler handler) {
-        global::b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        global::CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
     /// <summary>
     /// This returns 0 and only keeps an arbitrary value alive; it is used as a callback whose
@@ -175,14 +175,15 @@ internal partial class Module1 {
         return 0;
     }
     /// <summary>
-    /// Initialization is needed when dz() holds and br is clear, or when ea() holds, bt is clear
-    /// and the native startup state is still uninitialized.
+    /// Initialization is needed when HasPerProcess() holds and initializedPerProcess is clear, or
+    /// when HasNative() holds, initializedNative is clear and the native startup state is still
+    /// uninitialized.
     /// </summary>
     internal static bool NeedsInitialization() {
-        return (dz() && !br) || (ea() && !bt && __native_startup_state == __enative_startup_state.__uninitialized);
+        return (HasPerProcess() && !initializedPerProcess) || (HasNative() && !initializedNative && __native_startup_state == __enative_startup_state.__uninitialized);
     }
     internal static bool IsNativeCleanupActive() {
-        return bs;
+        return nativeCleanupActive;
     }
     internal static void ResetUnloadHandlerEnabled() {
         unloadHandlerEnabled = 0;
@@ -194,44 +195,43 @@ internal partial class Module1 {
         moduleInitialized = false;
     }
     internal static void ResetManagedUninitProgress() {
-        uninitProgressManaged = global::b.Progress.State.NotStarted;
+        uninitProgressManaged = global::CrtImplementationDetails.Progress.State.NotStarted;
     }
     internal static void ResetNativeUninitProgress() {
-        uninitProgressNative = global::b.Progress.State.NotStarted;
+        uninitProgressNative = global::CrtImplementationDetails.Progress.State.NotStarted;
     }
     internal static void ResetNativeInitProgress() {
-        initProgressNative = global::b.Progress.State.NotStarted;
+        initProgressNative = global::CrtImplementationDetails.Progress.State.NotStarted;
     }
     internal static void ResetManagedInitProgress() {
-        initProgressManaged = global::b.Progress.State.NotStarted;
+        initProgressManaged = global::CrtImplementationDetails.Progress.State.NotStarted;
     }
-    internal static unsafe void InitializeDefaultDomain(global::b.LanguageSupport* support) {
-        SetContextMessage((h*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        ed();
+    internal static unsafe void InitializeDefaultDomain(global::CrtImplementationDetails.LanguageSupport* support) {
+        SetContextMessage((MessageHandleSlot*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        InitializeDefaultDomainCore();
     }
     [global::System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void RegisterUnloadHandler(global::b.LanguageSupport* support) {
-        SetContextMessage((h*)support, "The C++ module failed to load during registration for the unload events.\n");
-        global::System.EventHandler handler = new global::System.EventHandler(DomainUnload);
-        global::b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+    internal static unsafe void RegisterUnloadHandler(global::CrtImplementationDetails.LanguageSupport* support) {
+        SetContextMessage((MessageHandleSlot*)support, "The C++ module failed to load during registration for the unload events.\n");
+        global::CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(new global::System.EventHandler(DomainUnload));
     }
     internal static void InvokeAppExitCallback() {
         _app_exit_callback();
     }
     /// <summary>
-    /// The order matters: the exit callback runs first, and only when cd is set does _cexit run and
-    /// the native startup state go back to uninitialized. This allows a later NeedsInitialization
-    /// to start native init again.
+    /// The order matters: the exit callback runs first, and only when initializedNativeFromCctor is
+    /// set does _cexit run and the native startup state go back to uninitialized. This allows a
+    /// later NeedsInitialization to start native init again.
     /// </summary>
     internal static unsafe int NativeExitCallback(void* cookie) {
         _exit_callback();
-        br = false;
-        if (cd) {
+        initializedPerProcess = false;
+        if (initializedNativeFromCctor) {
             _cexit();
             __native_startup_state = __enative_startup_state.__uninitialized;
-            cd = false;
+            initializedNativeFromCctor = false;
         }
-        bt = false;
+        initializedNative = false;
         return 0;
     }
     [global::System.Runtime.ConstrainedExecution.ReliabilityContract(global::System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, global::System.Runtime.ConstrainedExecution.Cer.Success)]
@@ -241,25 +241,25 @@ internal partial class Module1 {
         // or concurrent events see 1 and return. Nothing at all happens while unloadHandlerEnabled
         // is 0.
         if (unloadHandlerEnabled != 0 && global::System.Threading.Interlocked.Exchange(ref unloadStarted, 1) == 0) {
-            // bu counts loaded instances. Only the caller that brings it to 0 runs eu, so the
-            // shared teardown happens once, after the last one.
-            bool lastDomain = global::System.Threading.Interlocked.Decrement(ref bu) == 0;
+            // appDomainCount counts loaded instances. Only the caller that brings it to 0 runs
+            // UninitializeDefaultDomain, so the shared teardown happens once, after the last one.
+            bool lastDomain = global::System.Threading.Interlocked.Decrement(ref appDomainCount) == 0;
             _app_exit_callback();
             if (lastDomain) {
-                eu();
+                UninitializeDefaultDomain();
             }
         }
     }
     [global::System.Diagnostics.DebuggerStepThrough]
     [global::System.Runtime.ConstrainedExecution.ReliabilityContract(global::System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, global::System.Runtime.ConstrainedExecution.Cer.Success)]
-    internal static unsafe void CleanupOnLoadFailure(global::b.LanguageSupport* support, global::System.Exception innerException) {
+    internal static unsafe void CleanupOnLoadFailure(global::CrtImplementationDetails.LanguageSupport* support, global::System.Exception innerException) {
         // Failures during cleanup are wrapped together with the original load exception so that
         // the first cause is not lost.
         try {
-            bool lastDomain = global::System.Threading.Interlocked.Decrement(ref bu) == 0;
+            bool lastDomain = global::System.Threading.Interlocked.Decrement(ref appDomainCount) == 0;
             InvokeAppExitCallback();
             if (lastDomain) {
-                eu();
+                UninitializeDefaultDomain();
             }
         }
         catch (global::System.Exception nestedException) {
@@ -271,88 +271,87 @@ internal partial class Module1 {
     }
     [global::System.Runtime.ConstrainedExecution.ReliabilityContract(global::System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, global::System.Runtime.ConstrainedExecution.Cer.Success)]
     [global::System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void LoadModule(global::b.LanguageSupport* support) {
+    internal static unsafe void LoadModule(global::CrtImplementationDetails.LanguageSupport* support) {
         bool counted = false;
         // The increment sits in a finally block of a constrained region so that it cannot be
-        // interrupted by a thread abort. counted then tells the catch blocks exactly whether bu
-        // must be undone.
+        // interrupted by a thread abort. counted then tells the catch blocks exactly whether
+        // appDomainCount must be undone.
         global::System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
         try {
-            SetContextMessage((h*)support, "The C++ module failed to load.\n");
+            SetContextMessage((MessageHandleSlot*)support, "The C++ module failed to load.\n");
             global::System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
             try {
             }
             finally {
-                global::System.Threading.Interlocked.Increment(ref bu);
+                global::System.Threading.Interlocked.Increment(ref appDomainCount);
                 counted = true;
             }
-            // If er throws, the message most recently set through SetContextMessage becomes the
-            // text of the ModuleLoadException. This is why each stage sets its message before it
-            // does any work.
-            er(support);
+            // If InitializeLanguageSupport throws, the message most recently set through
+            // SetContextMessage becomes the text of the ModuleLoadException. This is why each stage
+            // sets its message before it does any work.
+            InitializeLanguageSupport(support);
         }
         catch (global::System.Exception exception) {
             if (counted) {
                 CleanupOnLoadFailure(support, exception);
             }
-            throw new global::b.ModuleLoadException(GetContextMessage((h*)support), exception);
+            throw new global::CrtImplementationDetails.ModuleLoadException(GetContextMessage((MessageHandleSlot*)support), exception);
         }
         catch {
             if (counted) {
                 CleanupOnLoadFailure(support, null);
             }
-            throw new global::b.ModuleLoadException(GetContextMessage((h*)support), null);
+            throw new global::CrtImplementationDetails.ModuleLoadException(GetContextMessage((MessageHandleSlot*)support), null);
         }
     }
-    internal static unsafe global::b.LanguageSupport* CreateLanguageSupport(global::b.LanguageSupport* support) {
-        AllocateContextHandle((h*)support);
+    internal static unsafe global::CrtImplementationDetails.LanguageSupport* CreateLanguageSupport(global::CrtImplementationDetails.LanguageSupport* support) {
+        AllocateContextHandle((MessageHandleSlot*)support);
         return support;
     }
-    internal static unsafe void DestroyLanguageSupport(global::b.LanguageSupport* support) {
-        FreeContextHandle((h*)support);
+    internal static unsafe void DestroyLanguageSupport(global::CrtImplementationDetails.LanguageSupport* support) {
+        FreeContextHandle((MessageHandleSlot*)support);
     }
     /// <summary>
     /// The context holds a GCHandle allocated with no target, and its value is stored in the first
     /// 4 bytes of the state. SetContextMessage later swaps the target without allocating again.
     /// </summary>
     [global::System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe h* AllocateContextHandle(h* state) {
+    internal static unsafe MessageHandleSlot* AllocateContextHandle(MessageHandleSlot* state) {
         global::System.IntPtr handle = (global::System.IntPtr)global::System.Runtime.InteropServices.GCHandle.Alloc(null);
         *(int*)state = handle.ToInt32();
         return state;
     }
     [global::System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void FreeContextHandle(h* state) {
+    internal static unsafe void FreeContextHandle(MessageHandleSlot* state) {
         global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new global::System.IntPtr(*(int*)state);
         handle.Free();
         *(int*)state = 0;
     }
     [global::System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe h* SetContextMessage(h* state, string message) {
+    internal static unsafe MessageHandleSlot* SetContextMessage(MessageHandleSlot* state, string message) {
         global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new global::System.IntPtr(*(int*)state);
         handle.Target = message;
         return state;
     }
-    internal static unsafe string GetContextMessage(h* state) {
+    internal static unsafe string GetContextMessage(MessageHandleSlot* state) {
         global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new global::System.IntPtr(*(int*)state);
         return (string)handle.Target;
     }
     [global::System.Diagnostics.DebuggerStepThrough]
     internal static unsafe global::System.ValueType GetLockHandle() {
         if (lockHandle != null) {
-            global::System.IntPtr handle = new global::System.IntPtr(lockHandle);
-            return global::System.Runtime.InteropServices.GCHandle.FromIntPtr(handle);
+            return global::System.Runtime.InteropServices.GCHandle.FromIntPtr(new global::System.IntPtr(lockHandle));
         }
         return null;
     }
     [global::System.Diagnostics.DebuggerStepThrough]
     internal static unsafe void SetLockObject(object value) {
         lockHandle = null;
-        fg(value);
+        StoreLockObject(value);
     }
     [global::System.Diagnostics.DebuggerStepThrough]
     internal static bool IsLockInitialized() {
-        return fh() != null;
+        return GetLockObject() != null;
     }
     /// <summary>
     /// The first reference creates the lock object and resets the count to 0 before incrementing,
@@ -363,29 +362,29 @@ internal partial class Module1 {
         if (!IsLockInitialized()) {
             object value = new object();
             lockHandle = null;
-            fg(value);
+            StoreLockObject(value);
             lockCount = 0;
         }
         lockCount++;
     }
     /// <summary>
-    /// When the count drops to 0, fi() runs. The calls must be paired with AddLockReference, or the
-    /// count goes negative and fi() is never reached.
+    /// When the count drops to 0, FreeLockObject() runs. The calls must be paired with
+    /// AddLockReference, or the count goes negative and FreeLockObject() is never reached.
     /// </summary>
     [global::System.Diagnostics.DebuggerStepThrough]
     internal static void ReleaseLockReference() {
         lockCount--;
         if (lockCount == 0) {
-            fi();
+            FreeLockObject();
         }
     }
     [global::System.Diagnostics.DebuggerStepThrough]
     internal static void EnterLock() {
-        global::System.Threading.Monitor.Enter(fh());
+        global::System.Threading.Monitor.Enter(GetLockObject());
     }
     [global::System.Diagnostics.DebuggerStepThrough]
     internal static void ExitLock() {
-        global::System.Threading.Monitor.Exit(fh());
+        global::System.Threading.Monitor.Exit(GetLockObject());
     }
     /// <summary>
     /// This enters the monitor only if the lock exists; otherwise it returns false without
@@ -395,7 +394,7 @@ internal partial class Module1 {
     internal static bool TryEnterLock() {
         bool result = false;
         if (IsLockInitialized()) {
-            global::System.Threading.Monitor.Enter(fh());
+            global::System.Threading.Monitor.Enter(GetLockObject());
             result = true;
         }
         return result;
@@ -404,7 +403,7 @@ internal partial class Module1 {
     internal static bool TryExitLock() {
         bool result = false;
         if (IsLockInitialized()) {
-            global::System.Threading.Monitor.Exit(fh());
+            global::System.Threading.Monitor.Exit(GetLockObject());
             result = true;
         }
         return result;
@@ -418,7 +417,7 @@ internal partial class Module1 {
     internal static void ReleaseLock() {
         lockCount--;
         if (lockCount == 0) {
-            fi();
+            FreeLockObject();
         }
     }
     /// <summary>
@@ -431,9 +430,9 @@ internal partial class Module1 {
         int result = 0;
         if (InitializeLock()) {
             global::System.IntPtr memory = global::System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
-            ci = (delegate*<void>*)_encode_pointer(memory.ToPointer());
-            cj = ci;
-            ch = 32u;
+            __onexitbegin_m = (delegate*<void>*)_encode_pointer(memory.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32u;
             result = 1;
         }
         return result;
@@ -450,7 +449,7 @@ internal partial class Module1 {
     }
     [global::System.Diagnostics.DebuggerStepThrough]
     internal static global::System.ModuleHandle GetThisModuleHandle() {
-        return typeof(global::b.ThisModule).Module.ModuleHandle;
+        return typeof(global::CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
     /// <summary>
     /// The "pointer" passed in is really a metadata token of this module. It is resolved to a
@@ -476,7 +475,7 @@ internal partial class Module1 {
     /// A copy allocates a new handle to the same target instead of sharing the source handle, so
     /// each copy must be freed on its own without affecting the other.
     /// </summary>
-    internal static unsafe ai* AssignCallbackHandle(ai* target, ai* source) {
+    internal static unsafe CallbackHandleSlot* AssignCallbackHandle(CallbackHandleSlot* target, CallbackHandleSlot* source) {
         global::System.Runtime.InteropServices.GCHandle sourceHandle = (global::System.Runtime.InteropServices.GCHandle)new global::System.IntPtr(*(int*)source);
         global::System.IntPtr copy = (global::System.IntPtr)global::System.Runtime.InteropServices.GCHandle.Alloc(sourceHandle.Target);
         *(int*)target = copy.ToInt32();
@@ -889,12 +888,12 @@ internal partial class Module1 {
         // The call returns 0 no matter what the managed callback does. The count is passed through
         // unchanged: for example, 2 float4 registers starting at register 10 cover registers 10
         // and 11.
-        GetShaderConstantCallback((ai*)((nint)proxy + 4)).SetVertexShaderConstantF(StartRegister, pConstantData, Vector4fCount);
+        GetShaderConstantCallback((CallbackHandleSlot*)((nint)proxy + 4)).SetVertexShaderConstantF(StartRegister, pConstantData, Vector4fCount);
         return 0;
     }
 
     internal static unsafe int ProxySetVertexShaderConstantI(global::Vortex.Interop.Direct3D.D3DDeviceProxy* proxy, uint StartRegister, int* pConstantData, uint Vector4iCount) {
-        GetShaderConstantCallback((ai*)((nint)proxy + 4)).SetVertexShaderConstantI(StartRegister, pConstantData, Vector4iCount);
+        GetShaderConstantCallback((CallbackHandleSlot*)((nint)proxy + 4)).SetVertexShaderConstantI(StartRegister, pConstantData, Vector4iCount);
         return 0;
     }
 
@@ -902,7 +901,7 @@ internal partial class Module1 {
     /// For the B variant, the count is a number of single bools, not of 4-component vectors.
     /// </summary>
     internal static unsafe int ProxySetVertexShaderConstantB(global::Vortex.Interop.Direct3D.D3DDeviceProxy* proxy, uint StartRegister, int* pConstantData, uint BoolCount) {
-        GetShaderConstantCallback((ai*)((nint)proxy + 4)).SetVertexShaderConstantB(StartRegister, pConstantData, BoolCount);
+        GetShaderConstantCallback((CallbackHandleSlot*)((nint)proxy + 4)).SetVertexShaderConstantB(StartRegister, pConstantData, BoolCount);
         return 0;
     }
 
@@ -959,17 +958,17 @@ internal partial class Module1 {
     /// vertex-shader setters.
     /// </summary>
     internal static unsafe int ProxySetPixelShaderConstantF(global::Vortex.Interop.Direct3D.D3DDeviceProxy* proxy, uint StartRegister, float* pConstantData, uint Vector4fCount) {
-        GetShaderConstantCallback((ai*)((nint)proxy + 4)).SetPixelShaderConstantF(StartRegister, pConstantData, Vector4fCount);
+        GetShaderConstantCallback((CallbackHandleSlot*)((nint)proxy + 4)).SetPixelShaderConstantF(StartRegister, pConstantData, Vector4fCount);
         return 0;
     }
 
     internal static unsafe int ProxySetPixelShaderConstantI(global::Vortex.Interop.Direct3D.D3DDeviceProxy* proxy, uint StartRegister, int* pConstantData, uint Vector4iCount) {
-        GetShaderConstantCallback((ai*)((nint)proxy + 4)).SetPixelShaderConstantI(StartRegister, pConstantData, Vector4iCount);
+        GetShaderConstantCallback((CallbackHandleSlot*)((nint)proxy + 4)).SetPixelShaderConstantI(StartRegister, pConstantData, Vector4iCount);
         return 0;
     }
 
     internal static unsafe int ProxySetPixelShaderConstantB(global::Vortex.Interop.Direct3D.D3DDeviceProxy* proxy, uint StartRegister, int* pConstantData, uint BoolCount) {
-        GetShaderConstantCallback((ai*)((nint)proxy + 4)).SetPixelShaderConstantB(StartRegister, pConstantData, BoolCount);
+        GetShaderConstantCallback((CallbackHandleSlot*)((nint)proxy + 4)).SetPixelShaderConstantB(StartRegister, pConstantData, BoolCount);
         return 0;
     }
 
@@ -1019,21 +1018,21 @@ internal partial class Module1 {
     /// 0, and any later forwarded constant call would resolve a freed handle.
     /// </summary>
     internal static unsafe void DestructDeviceProxy(global::Vortex.Interop.Direct3D.D3DDeviceProxy* proxy) {
-        FreeCallbackHandle((ai*)((nint)proxy + 4));
+        FreeCallbackHandle((CallbackHandleSlot*)((nint)proxy + 4));
     }
 
     /// <summary>
     /// This allocates a strong GCHandle and stores it truncated to 32 bits in the slot.
     /// FreeCallbackHandle must release it exactly once.
     /// </summary>
-    internal static unsafe ai* AssignCallbackHandle(ai* target, global::Vortex.Interop.Direct3D.ShaderConstantCallback callback) {
+    internal static unsafe CallbackHandleSlot* AssignCallbackHandle(CallbackHandleSlot* target, global::Vortex.Interop.Direct3D.ShaderConstantCallback callback) {
         global::System.IntPtr handle = (global::System.IntPtr)global::System.Runtime.InteropServices.GCHandle.Alloc(callback);
         *(int*)target = handle.ToInt32();
         return target;
     }
 
     [global::System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void FreeCallbackHandle(ai* state) {
+    internal static unsafe void FreeCallbackHandle(CallbackHandleSlot* state) {
         global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new global::System.IntPtr(*(int*)state);
         handle.Free();
         *(int*)state = 0;
@@ -1042,7 +1041,7 @@ internal partial class Module1 {
     /// This throws InvalidCastException if the handle target is not a ShaderConstantCallback. It
     /// fails if the slot has already been freed.
     /// </summary>
-    internal static unsafe global::Vortex.Interop.Direct3D.ShaderConstantCallback GetShaderConstantCallback(ai* state) {
+    internal static unsafe global::Vortex.Interop.Direct3D.ShaderConstantCallback GetShaderConstantCallback(CallbackHandleSlot* state) {
         global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new global::System.IntPtr(*(int*)state);
         return (global::Vortex.Interop.Direct3D.ShaderConstantCallback)handle.Target;
     }
@@ -1056,11 +1055,11 @@ internal partial class Module1 {
     /// offset 4. The HRESULT it returns is passed straight back to D3DX.
     /// </summary>
     internal static unsafe int OpenShaderInclude(global::Vortex.Interop.Direct3D.NativeShaderInclude* include, _D3DXINCLUDE_TYPE IncludeType, sbyte* pFileName, void* pParentData, void** ppData, uint* pBytes) {
-        return GetShaderInclude((at*)((nint)include + 4)).OpenInclude(IncludeType, pFileName, pParentData, ppData, pBytes);
+        return GetShaderInclude((IncludeHandleSlot*)((nint)include + 4)).OpenInclude(IncludeType, pFileName, pParentData, ppData, pBytes);
     }
 
     internal static unsafe int CloseShaderInclude(global::Vortex.Interop.Direct3D.NativeShaderInclude* include, void* pData) {
-        return GetShaderInclude((at*)((nint)include + 4)).CloseInclude(pData);
+        return GetShaderInclude((IncludeHandleSlot*)((nint)include + 4)).CloseInclude(pData);
     }
 
     /// <summary>
@@ -1076,10 +1075,10 @@ internal partial class Module1 {
     }
 
     internal static unsafe void DestructShaderInclude(global::Vortex.Interop.Direct3D.NativeShaderInclude* include) {
-        FreeIncludeHandle((at*)((nint)include + 4));
+        FreeIncludeHandle((IncludeHandleSlot*)((nint)include + 4));
     }
 
-    internal static unsafe at* AssignIncludeHandle(at* target, global::Vortex.Interop.Direct3D.D3DXShaderInclude include) {
+    internal static unsafe IncludeHandleSlot* AssignIncludeHandle(IncludeHandleSlot* target, global::Vortex.Interop.Direct3D.D3DXShaderInclude include) {
         global::System.IntPtr handle = (global::System.IntPtr)global::System.Runtime.InteropServices.GCHandle.Alloc(include);
         *(int*)target = handle.ToInt32();
         return target;
@@ -1088,7 +1087,7 @@ internal partial class Module1 {
     /// This has the same copy rule as the callback handle: a fresh handle to the same target, freed
     /// independently.
     /// </summary>
-    internal static unsafe at* AssignIncludeHandle(at* target, at* source) {
+    internal static unsafe IncludeHandleSlot* AssignIncludeHandle(IncludeHandleSlot* target, IncludeHandleSlot* source) {
         global::System.Runtime.InteropServices.GCHandle sourceHandle = (global::System.Runtime.InteropServices.GCHandle)new global::System.IntPtr(*(int*)source);
         global::System.IntPtr copy = (global::System.IntPtr)global::System.Runtime.InteropServices.GCHandle.Alloc(sourceHandle.Target);
         *(int*)target = copy.ToInt32();
@@ -1096,13 +1095,13 @@ internal partial class Module1 {
     }
 
     [global::System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void FreeIncludeHandle(at* state) {
+    internal static unsafe void FreeIncludeHandle(IncludeHandleSlot* state) {
         global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new global::System.IntPtr(*(int*)state);
         handle.Free();
         *(int*)state = 0;
     }
 
-    internal static unsafe global::Vortex.Interop.Direct3D.D3DXShaderInclude GetShaderInclude(at* state) {
+    internal static unsafe global::Vortex.Interop.Direct3D.D3DXShaderInclude GetShaderInclude(IncludeHandleSlot* state) {
         global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new global::System.IntPtr(*(int*)state);
         return (global::Vortex.Interop.Direct3D.D3DXShaderInclude)handle.Target;
     }

@@ -2,7 +2,7 @@
 // exceptions, the unload-handler registry and the language-support state. Only what lets Module1
 // compile and its managed paths run; the native start-up sequence itself is not part of this bridge.
 
-namespace b
+namespace CrtImplementationDetails
 {
     internal static class Progress
     {
@@ -75,27 +75,27 @@ internal enum __enative_startup_state
 }
 
 internal partial class Module1 {
-    internal static bool br;
-    internal static bool bs;
-    internal static bool bt;
-    internal static bool cd;
-    internal static int bu;
-    internal static uint ch;
-    internal static unsafe delegate*<void>* ci;
-    internal static unsafe delegate*<void>* cj;
+    internal static bool initializedPerProcess;
+    internal static bool nativeCleanupActive;
+    internal static bool initializedNative;
+    internal static bool initializedNativeFromCctor;
+    internal static int appDomainCount;
+    internal static uint __exit_list_size;
+    internal static unsafe delegate*<void>* __onexitbegin_m;
+    internal static unsafe delegate*<void>* __onexitend_m;
     internal static uint __native_dllmain_reason = uint.MaxValue;
     internal static uint __native_vcclrit_reason = uint.MaxValue;
     internal static __enative_startup_state __native_startup_state;
     private static object lockObject;
 
-    internal static bool dz() => false;
-    internal static bool ea() => false;
-    internal static void ed() { }
-    internal static void eu() { }
-    internal static void fi() { lockObject = null; }
+    internal static bool HasPerProcess() => false;
+    internal static bool HasNative() => false;
+    internal static void InitializeDefaultDomainCore() { }
+    internal static void UninitializeDefaultDomain() { }
+    internal static void FreeLockObject() { lockObject = null; }
     internal static void _app_exit_callback() { }
     internal static void _exit_callback() { }
-    internal static unsafe void er(global::b.LanguageSupport* support) { }
-    internal static void fg(object value) { lockObject = value; }
-    internal static object fh() => lockObject;
+    internal static unsafe void InitializeLanguageSupport(global::CrtImplementationDetails.LanguageSupport* support) { }
+    internal static void StoreLockObject(object value) { lockObject = value; }
+    internal static object GetLockObject() => lockObject;
 }

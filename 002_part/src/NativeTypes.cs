@@ -71,14 +71,14 @@ internal enum _D3DXINCLUDE_TYPE
 /// <summary>
 /// State slot whose first 4 bytes hold the GCHandle of the module's load-context message.
 /// </summary>
-internal struct h { public int handle; }
+internal struct MessageHandleSlot { public int handle; }
 
 /// <summary>
 /// Slot whose first 4 bytes hold the GCHandle of a device proxy's ShaderConstantCallback.
 /// </summary>
-internal struct ai { public int handle; }
+internal struct CallbackHandleSlot { public int handle; }
 
 /// <summary>
 /// Slot whose first 4 bytes hold the GCHandle of a native include's D3DXShaderInclude.
 /// </summary>
-internal struct at { public int handle; }
+internal struct IncludeHandleSlot { public int handle; }

@@ -164,7 +164,7 @@ namespace Vortex.Interop.Direct3D
                 IntPtr native = Marshal.AllocHGlobal(sizeof(NativeShaderInclude));
                 IntPtr name = Marshal.StringToHGlobalAnsi(match.Groups[2].Value);
                 NativeShaderInclude* nativeInclude = (NativeShaderInclude*)native;
-                Module1.AssignIncludeHandle((at*)((nint)nativeInclude + 4), include);
+                Module1.AssignIncludeHandle((IncludeHandleSlot*)((nint)nativeInclude + 4), include);
                 try
                 {
                     void* data;

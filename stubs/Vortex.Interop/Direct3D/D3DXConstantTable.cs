@@ -55,7 +55,7 @@ namespace Vortex.Interop.Direct3D
             _shaderType = shaderType;
             ReadConstants(shaderText);
             _proxy = Marshal.AllocHGlobal(sizeof(D3DDeviceProxy));
-            Module1.AssignCallbackHandle((ai*)((nint)_proxy + 4), new ShaderConstantCallback(this));
+            Module1.AssignCallbackHandle((CallbackHandleSlot*)((nint)_proxy + 4), new ShaderConstantCallback(this));
         }
 
         private void ReadConstants(string text)
