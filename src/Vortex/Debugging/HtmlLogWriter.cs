@@ -77,9 +77,7 @@ namespace Vortex.Debugging
 		/// </summary>
 		private void WriteHeader()
 		{
-			// get a list of resource names from the manifest
 			Assembly assembly = Assembly.GetExecutingAssembly();
-			String[] resources = assembly.GetManifestResourceNames();
 
 			// reads the log file template from the embedded resources
 			using (Stream stream = assembly.GetManifestResourceStream("Vortex.Debugging.logfile.template"))

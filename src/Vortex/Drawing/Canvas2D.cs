@@ -187,11 +187,11 @@ namespace Vortex.Drawing
                 // A factor of 0.5 splits the free space in half to centre the text; 1.0 gives it
                 // all to the left to right-align. The offset is only applied when the layout
                 // contains the Right bits.
-                float lineHToleranceFactor = ((ushort)(layout & TextLayout.HCenter) == (ushort)(TextLayout.HCenter) ? 0.5f : 1.0f);
-                float lineVToleranceFactor = ((ushort)(layout & TextLayout.VCenter) == (ushort)(TextLayout.VCenter) ? 0.5f : 1.0f);
+                float lineHToleranceFactor = ((layout & TextLayout.HCenter) == TextLayout.HCenter ? 0.5f : 1.0f);
+                float lineVToleranceFactor = ((layout & TextLayout.VCenter) == TextLayout.VCenter ? 0.5f : 1.0f);
 
                 float lineY = region.Top;
-                if ((ushort)(layout & TextLayout.Bottom) == (ushort)(TextLayout.Bottom))
+                if ((layout & TextLayout.Bottom) == TextLayout.Bottom)
                 {
                     // Vertical counterpart. Example: height 100 with 5 lines of 18 leaves 10 free;
                     // centred this is 5, bottom-aligned 10.
@@ -206,7 +206,7 @@ namespace Vortex.Drawing
                     {
                         float lineX = region.Left;
 
-                        if (((ushort)(layout & TextLayout.Right) == (ushort)TextLayout.Right))
+                        if ((layout & TextLayout.Right) == TextLayout.Right)
                         {
                             // Example: region width 200 and line width 120 give an offset of 40
                             // when centred and 80 when right-aligned.

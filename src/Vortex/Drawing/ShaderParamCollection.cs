@@ -69,7 +69,7 @@ namespace Vortex.Drawing
                         
             // The table rejects data whose size or type does not fit the constant; that failure
             // becomes an ArgumentException about the value.
-            if ( _constTable.SetConstantData( param.Handle, (void*)data, unchecked((uint)byteCount) ).IsFailed )
+            if ( _constTable.SetConstantData( param.Handle, data, unchecked((uint)byteCount) ).IsFailed )
             {
                 throw new ArgumentException( @"Parameter value type or size is wrong", "value" );
             }

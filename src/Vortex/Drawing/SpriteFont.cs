@@ -65,7 +65,7 @@ namespace Vortex.Drawing
 		{
 			get
 			{
-				int code = (int)charCode;
+				int code = charCode;
 				// Codes above the highest glyph id return null, and so do unused slots inside the
 				// range, so callers have to handle missing glyphs.
 				return code < _chars.Length ? _chars[code] : null;

@@ -16,9 +16,9 @@ namespace Vortex.Drawing
         public TextureIndex(int index, BaseTexture texture)
         {
             // Valid stages are 0 to 7 inclusive.
-            if (index < 0 || index >= 8)
+            if (index < 0 || index >= CanvasStates.MAX_TEXTURE_COUNT)
             {
-                throw new System.ArgumentException("Texture index should be integer in range 0.." + 8, "index");
+                throw new System.ArgumentException("Texture index should be integer in range 0.." + CanvasStates.MAX_TEXTURE_COUNT, "index");
             }
             
             _index = index;

@@ -58,7 +58,7 @@ namespace Vortex.IO
 		public Stream OpenStream()
 		{
 			IResourceProvider provider = _isManifestResource
-				? (IResourceProvider)new ManifestResourceProvider(typeof(ResourceFileInfo).Assembly, _path)
+				? new ManifestResourceProvider(typeof(ResourceFileInfo).Assembly, _path)
 				: new FileSystemResourceProvider(_path);
 			return provider.OpenStream();
 		}

@@ -60,7 +60,7 @@ namespace Vortex.Input
 
 
 			// Set the cooperative level.
-			HResult hr = ((DirectInputDevice8)_diKeyboard).SetCooperativeLevel(
+			HResult hr = _diKeyboard.SetCooperativeLevel(
 				IntPtr.Zero,
 				DICooperativeLevel.DISCL_NONEXCLUSIVE |
 				DICooperativeLevel.DISCL_FOREGROUND);
@@ -98,7 +98,7 @@ namespace Vortex.Input
 			_currentStates = aux;
 
 			// Acquire device before using it.
-			HResult result = ((DirectInputDevice8)_diKeyboard).Acquire();
+			_diKeyboard.Acquire();
 			// Read the current states.
 			if (!_diKeyboard.ReadStates(_currentStates).IsSuccess )
 			{

@@ -69,7 +69,7 @@ namespace Vortex.SceneGraph.Gui
 		{
 			// The divisor is at least 1, so an empty range gives 0 instead of dividing by zero;
 			// e.g. value 25 in 0 to 100 gives 0.25.
-			get { return (Single)(Value - MinValue) / (Single)Math.Max(MaxValue - MinValue, 1); }
+			get { return (Single)(Value - MinValue) / Math.Max(MaxValue - MinValue, 1); }
 		}
 
 		/// <summary>
